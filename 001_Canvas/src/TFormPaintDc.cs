@@ -1,0 +1,275 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace Canvas
+{
+    public partial class TFormPaintDc : System.Windows.Forms.Form
+    {
+        /// <summary>
+        /// Tablet query asking which system pen gestures apply to this window.
+        /// </summary>
+        private const int WM_TABLET_QUERYSYSTEMGESTURESTATUS = 0x2CC;
+
+        private System.ComponentModel.IContainer components;
+
+        private System.Drawing.Graphics PaintDcGraphics = null;
+        /// <summary>
+        /// Static: set by the constructor and shared by every instance.
+        /// </summary>
+        private static Canvas.TFormPaint frmPaint = null;
+        unsafe public CanvasTool.HDC__ * PaintHdc =  null;
+        private CallBackDelegate TouchDelegate;
+
+        /// <summary>
+        /// IsBlocked makes the tool buttons ignore clicks. IsBusy is held while a merged image is
+        /// drawn onto this form.
+        /// </summary>
+        public bool IsBlocked;
+        public bool IsBusy;
+        public bool IsDeactive;
+
+        /// <summary>
+        /// The see-through drawing layer. It is sized to the primary screen like TFormPaint, so its
+        /// window DC covers the area that form merges.
+        /// </summary>
+        public TFormPaintDc(TFormPaint PaintThis)
+        {
+            bool InitSucceed = false;
+            try
+            {
+                InitializeComponent();
+                this.Width = CanvasTool.Module1.GetSystemMetrics(0);
+                this.Height = CanvasTool.Module1.GetSystemMetrics(1);
+                TFormPaintDc.frmPaint = PaintThis;
+               
+                // call back touch
+                RegisterCallback();
+
+
+                // setting while tool is deactive
+                IsBlocked = false;
+                IsBusy = false;
+                IsDeactive = false;
+                InitSucceed = true;
+            }
+            finally
+            {
+                if (!InitSucceed)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        public TFormPaintDc()
+        {
+            bool InitSucceed = false;
+            try
+            {
+                InitializeComponent();
+                InitSucceed = true;
+            }
+            finally
+            {
+                if (!InitSucceed)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    if (components != null)
+                    {
+                        components.Dispose();
+                    }
+                }
+
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+                base.Dispose(false);
+        }
+
+        #region Windows Form Designer generated code
+        /// <summary>
+        /// Required method for Designer support - do not modify
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            System.Drawing.SizeF autoScaleSize = new System.Drawing.SizeF(6F, 12F);
+            this.AutoScaleDimensions = autoScaleSize;
+            this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
+            System.Drawing.Color formBackColor = System.Drawing.Color.FromArgb(247, 247, 247);
+            this.BackColor = formBackColor;
+            System.Drawing.Size formClientSize = new System.Drawing.Size(284, 264);
+            this.ClientSize = formClientSize;
+            this.ControlBox = false;
+            this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "TFormPaintDc";
+            this.ShowIcon = false;
+            this.ShowInTaskbar = false;
+            this.Text = "TFormPaintDc";
+            System.Drawing.Color formTransparencyKey = System.Drawing.Color.FromArgb(247, 247, 247);
+            this.TransparencyKey = formTransparencyKey;
+            this.Deactivate += new System.EventHandler(this.TFormPaintDc_Deactivate);
+            this.VisibleChanged += new System.EventHandler(this.TFormPaintDc_VisibleChanged);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.TFormPaintDc_FormClosing);
+            this.ResumeLayout(false);
+        }
+        #endregion
+
+        #region Callback
+        private void RegisterCallback()
+        {
+            // Held in a field so the delegate given to RegisterTouchFunc stays reachable while
+            // this form lives.
+            TouchDelegate = new CallBackDelegate(this.TouchF);
+            CanvasTool.Module1.RegisterTouchFunc(TouchDelegate);
+        }
+
+        /// <summary>
+        /// True when the point lies on any visible tool window. Hidden windows are skipped even if
+        /// the point is inside their bounds.
+        /// </summary>
+        private bool IsOnControlForm(int X, int Y)
+        {
+            bool VisibleFlag = true;
+            bool IsOnForm = false;
+            //frmMain
+            if ((VisibleFlag == TFormPaint.frmMain.Visible) && IsInRange(X, Y, TFormPaint.frmMain.Left, TFormPaint.frmMain.Right, TFormPaint.frmMain.Top, TFormPaint.frmMain.Bottom))
+            {
+                IsOnForm = true;
+            }
+
+            //frmTool
+            if ((VisibleFlag == TFormPaint.frmMain.frmTool.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmTool.Left, TFormPaint.frmMain.frmTool.Right, TFormPaint.frmMain.frmTool.Top, TFormPaint.frmMain.frmTool.Bottom))
+            {
+                IsOnForm = true;
+            }
+
+            //frmPenSize
+            if ((VisibleFlag == TFormPaint.frmMain.frmPenSize.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmPenSize.Left, TFormPaint.frmMain.frmPenSize.Right, TFormPaint.frmMain.frmPenSize.Top, TFormPaint.frmMain.frmPenSize.Bottom))
+            {
+                IsOnForm = true;
+            }
+
+            //frmEraserSize
+            if ((VisibleFlag == TFormPaint.frmMain.frmEraserSize.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmEraserSize.Left, TFormPaint.frmMain.frmEraserSize.Right, TFormPaint.frmMain.frmEraserSize.Top, TFormPaint.frmMain.frmEraserSize.Bottom))
+            {
+                IsOnForm = true;
+            }
+
+            //frmNewPage
+            if ((VisibleFlag == TFormPaint.frmMain.frmNewPage.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmNewPage.Left, TFormPaint.frmMain.frmNewPage.Right, TFormPaint.frmMain.frmNewPage.Top, TFormPaint.frmMain.frmNewPage.Bottom))
+            {
+                IsOnForm = true;
+            }
+
+            //frmBrowse
+            if ((VisibleFlag == TFormPaint.frmMain.frmBrowse.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmBrowse.Left, TFormPaint.frmMain.frmBrowse.Right, TFormPaint.frmMain.frmBrowse.Top, TFormPaint.frmMain.frmBrowse.Bottom))
+            {
+                IsOnForm = true;
+            }
+
+            //frmDefaultColorPalette
+            if ((VisibleFlag == TFormPaint.frmMain.frmDefaultColorPalette.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmDefaultColorPalette.Left, TFormPaint.frmMain.frmDefaultColorPalette.Right, TFormPaint.frmMain.frmDefaultColorPalette.Top, TFormPaint.frmMain.frmDefaultColorPalette.Bottom))
+            {
+                IsOnForm = true;
+            }
+
+            //frmAdvancedColorPalette
+            if ((VisibleFlag == TFormPaint.frmMain.frmAdvancedColorPalette.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmAdvancedColorPalette.Left, TFormPaint.frmMain.frmAdvancedColorPalette.Right, TFormPaint.frmMain.frmAdvancedColorPalette.Top, TFormPaint.frmMain.frmAdvancedColorPalette.Bottom))
+            {
+                IsOnForm = true;
+            }
+
+            return IsOnForm;
+        }
+
+        /// <summary>
+        /// The edges are inclusive on all four sides.
+        /// </summary>
+        private bool IsInRange(int X, int Y, int Left, int Right, int Top, int Bottom)
+        {
+            if ((X >= Left && X <= Right) && (Y >= Top && Y <= Bottom))
+            {
+                return true;
+            }
+
+            return false;
+        }
+        #endregion Callback
+
+        private void TFormPaintDc_VisibleChanged(object sender, System.EventArgs e)
+        {
+            // Paints the background only while Call_From_Touch is false, then sets the flag. Later
+            // visibility changes skip this until the flag is cleared again.
+            if (false == CanvasTool.Module1.Call_From_Touch)
+            {
+                DrawImageOnPaint(frmPaint.GetBackgroundImage());
+                CanvasTool.Module1.Call_From_Touch = true;
+            }
+        }
+
+        protected override void WndProc(ref System.Windows.Forms.Message m)
+        {
+            // Answers the tablet query with a fixed value instead of the default handling. Every
+            // other message goes to the base.
+            if (WM_TABLET_QUERYSYSTEMGESTURESTATUS == m.Msg)
+            {
+                IntPtr ret = new IntPtr(0x10201);
+                m.Result = ret;
+            }
+            else
+            {
+                base.WndProc(ref m);
+            }
+        }
+
+        /// <summary>
+        /// Draws at the origin, at the image's own pixel size, straight onto the window surface.
+        /// </summary>
+        public void DrawImageOnPaint(Bitmap PaintImage)
+        {
+            PaintDcGraphics = CreateGraphics();
+            PaintDcGraphics.DrawImage(PaintImage, 0, 0, PaintImage.Width, PaintImage.Height);
+        }
+
+        /// <summary>
+        /// Same rule as TFormPaint: a user close ends the program and any other close reason is
+        /// cancelled.
+        /// </summary>
+        private void TFormPaintDc_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
+        {
+            if (CloseReason.UserClosing == e.CloseReason)
+            {
+                TFormPaint.frmMain.Close();
+            }
+            else
+            {
+                e.Cancel = true;
+            }
+        }
+
+        private void TFormPaintDc_Deactivate(object sender, System.EventArgs e)
+        {
+            // Nothing in this form clears it.
+            IsDeactive = true;
+        }
+
+    }
+}
