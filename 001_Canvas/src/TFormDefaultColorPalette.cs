@@ -5,6 +5,7 @@ namespace Canvas
     using System.ComponentModel;
     using System.Drawing;
     using System.Windows.Forms;
+    using CanvasTool;
     
     /// <summary>
     /// Borderless, top-most side panel with no taskbar entry. Its eight swatches set

@@ -4,6 +4,7 @@ namespace Canvas
 	using System.ComponentModel;
 	using System.Drawing;
 	using System.Windows.Forms;
+	using CanvasTool;
 
 	/// <summary>
 	/// Floating eraser panel with the same slider logic as TFormPenSize. The picAll button sits to

@@ -135,6 +135,15 @@ namespace Canvas
 			}
 		}
 
+		[STAThread]
+		static void Main()
+		{
+			TFormMain frmMain = new TFormMain();
+			// New transparent pages clone TransBackGround, so it is captured before the first show.
+			frmMain.TransBackGround = frmMain.CaptureScreen();
+			Application.Run(frmMain);
+		}
+
 		/// <summary>
 		/// Clean up any resources being used.
 		/// </summary>

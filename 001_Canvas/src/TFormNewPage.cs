@@ -4,6 +4,7 @@ namespace Canvas
 	using System.ComponentModel;
 	using System.Drawing;
 	using System.Windows.Forms;
+	using CanvasTool;
 
 	/// <summary>
 	/// Panel that adds a page with a transparent, white, black or palette-chosen background, up to

@@ -16,6 +16,10 @@ namespace Canvas
         /// for the whole desktop.
         /// </summary>
         private const int WH_MOUSE_LL = 14;
+        private const int HC_ACTION = 0;
+        private const int WM_MOUSEMOVE = 0x0200;
+        private const int WM_LBUTTONDOWN = 0x0201;
+        private const int WM_LBUTTONUP = 0x0202;
 
         private System.ComponentModel.Container components;
 
@@ -63,6 +67,8 @@ namespace Canvas
                 this.Height = CanvasTool.Module1.GetSystemMetrics(1);
 
                 frmMain = MainThis;
+                // X11 stacks a new window on top, so this form's window is made before the layer's.
+                IntPtr frmPaintHandle = this.Handle;
                 // This must come before GetDC, because reading Handle below forces the layer's
                 // window to be created.
                 frmPaintDc = new TFormPaintDc(this);
@@ -188,6 +194,7 @@ namespace Canvas
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.Name = "TFormPaint";
             this.ShowInTaskbar = false;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "TFormPaint_Back";
             this.Load += new System.EventHandler(this.TFormPaint_Load);
             this.MouseUp += new System.Windows.Forms.MouseEventHandler(this.TFormPaint_MouseUp);
@@ -297,6 +304,34 @@ namespace Canvas
             MouseHookDelegate = new HookProcDelegate(MouseHookProc);
             IntPtr hInstance = System.Runtime.InteropServices.Marshal.GetHINSTANCE(System.Reflection.Assembly.GetExecutingAssembly().GetModules()[0]);
             MouseHookHandle = CanvasTool.Module1.SetWindowsHookExW(WH_MOUSE_LL, MouseHookDelegate, hInstance, 0);
+        }
+
+        /// <summary>
+        /// Low-level mouse hook: left button down, move and up at the screen point that the
+        /// MSLLHOOKSTRUCT starts with go into the same handling as a touch. Nothing is swallowed.
+        /// </summary>
+        private int MouseHookProc(int nCode, int wParam, IntPtr lParam)
+        {
+            CanvasTool.tOTM_Touch Touch = new CanvasTool.tOTM_Touch();
+            Touch.X = System.Runtime.InteropServices.Marshal.ReadInt32(lParam, 0);
+            Touch.Y = System.Runtime.InteropServices.Marshal.ReadInt32(lParam, 4);
+            switch (wParam)
+            {
+                case WM_LBUTTONDOWN:
+                    Touch.Status = CanvasTool.tOTM_Touch.DOWN;
+                    break;
+                case WM_MOUSEMOVE:
+                    Touch.Status = CanvasTool.tOTM_Touch.MOVE;
+                    break;
+                case WM_LBUTTONUP:
+                    Touch.Status = CanvasTool.tOTM_Touch.UP;
+                    break;
+            }
+            if (HC_ACTION == nCode && 0 != Touch.Status)
+            {
+                frmPaintDc.TouchF(Touch);
+            }
+            return 0;
         }
 
         private void TFormPaint_Load(object sender, System.EventArgs e)

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using CanvasTool;
 
 namespace Canvas
 {
@@ -10,6 +11,12 @@ namespace Canvas
         /// Tablet query asking which system pen gestures apply to this window.
         /// </summary>
         private const int WM_TABLET_QUERYSYSTEMGESTURESTATUS = 0x2CC;
+        /// <summary>
+        /// Pen modes stored in TFormMain.s_PenMode, and the brush's own stroke width.
+        /// </summary>
+        private const int BRUSH = 2;
+        private const int ERASER = 3;
+        private const int BRUSH_SIZE = 20;
 
         private System.ComponentModel.IContainer components;
 
@@ -28,6 +35,9 @@ namespace Canvas
         public bool IsBlocked;
         public bool IsBusy;
         public bool IsDeactive;
+        // A stroke is under way from LastPoint, in client coordinates.
+        private bool IsDrawing;
+        private Point LastPoint;
 
         /// <summary>
         /// The see-through drawing layer. It is sized to the primary screen like TFormPaint, so its
@@ -122,6 +132,7 @@ namespace Canvas
             this.Name = "TFormPaintDc";
             this.ShowIcon = false;
             this.ShowInTaskbar = false;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "TFormPaintDc";
             System.Drawing.Color formTransparencyKey = System.Drawing.Color.FromArgb(247, 247, 247);
             this.TransparencyKey = formTransparencyKey;
@@ -139,6 +150,49 @@ namespace Canvas
             // this form lives.
             TouchDelegate = new CallBackDelegate(this.TouchF);
             CanvasTool.Module1.RegisterTouchFunc(TouchDelegate);
+        }
+
+        /// <summary>
+        /// The touch driver's callback, which the mouse hook also feeds. A touch down on the layer
+        /// starts a stroke, each move draws the segment from the last point, and up ends it.
+        /// </summary>
+        public void TouchF(tOTM_Touch Touch)
+        {
+            Point CurPoint = PointToClient(new Point(Touch.X, Touch.Y));
+            switch (Touch.Status)
+            {
+                case tOTM_Touch.DOWN:
+                    IsDrawing = !IsBlocked && Visible && !IsOnControlForm(Touch.X, Touch.Y);
+                    break;
+                case tOTM_Touch.MOVE:
+                    if (IsDrawing)
+                    {
+                        // s_CurColor is a COLORREF; the eraser paints the key colour back.
+                        Color PenColor = ColorTranslator.FromWin32((int)TFormMain.s_CurColor);
+                        int PenWidth = TFormPaint.frmMain.CurPencilSize;
+                        if (ERASER == TFormMain.s_PenMode)
+                        {
+                            PenColor = Color.FromArgb(247, 247, 247);
+                            PenWidth = TFormPaint.frmMain.CurEraserSize;
+                        }
+                        else if (BRUSH == TFormMain.s_PenMode)
+                        {
+                            PenWidth = BRUSH_SIZE;
+                        }
+                        using (Pen StrokePen = new Pen(PenColor, PenWidth))
+                        using (Graphics StrokeGraphics = CreateGraphics())
+                        {
+                            StrokePen.StartCap = System.Drawing.Drawing2D.LineCap.Round;
+                            StrokePen.EndCap = System.Drawing.Drawing2D.LineCap.Round;
+                            StrokeGraphics.DrawLine(StrokePen, LastPoint, CurPoint);
+                        }
+                    }
+                    break;
+                case tOTM_Touch.UP:
+                    IsDrawing = false;
+                    break;
+            }
+            LastPoint = CurPoint;
         }
 
         /// <summary>
@@ -245,8 +299,18 @@ namespace Canvas
         /// </summary>
         public void DrawImageOnPaint(Bitmap PaintImage)
         {
+            // A paint still pending from a show would clear the window after the drawing.
+            Application.DoEvents();
             PaintDcGraphics = CreateGraphics();
             PaintDcGraphics.DrawImage(PaintImage, 0, 0, PaintImage.Width, PaintImage.Height);
+        }
+
+        /// <summary>
+        /// Mono repaints a form whose Enabled changes, as ShowDialog does to every other form, and
+        /// the repaint would wipe the strokes; Windows does not repaint.
+        /// </summary>
+        protected override void OnEnabledChanged(EventArgs e)
+        {
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ namespace Canvas
 	using System.ComponentModel;
 	using System.Drawing;
 	using System.Windows.Forms;
+	using CanvasTool;
 
 	/// <summary>
 	/// Floating pen-thickness slider. The knob moves along a track image and sets the main form's
