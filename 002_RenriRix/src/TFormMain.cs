@@ -25,7 +25,7 @@ namespace RenriRix
 
         public TFormMain()
         {
-            string[] Lines = File.ReadAllLines(Path.Combine(Application.StartupPath, "settings.txt"));
+            string[] Lines = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "settings.txt"));
             GestureTypeNames = Lines[0].Split(',');
             AppList = new ArrayList();
             SensitiveList = new ArrayList();
@@ -39,10 +39,12 @@ namespace RenriRix
             }
 
             lstApp = new ListBox();
+            lstApp.Name = "lstApp";
             lstApp.SetBounds(12, 12, 200, 160);
             lstApp.Items.AddRange(AppList.ToArray());
             lstApp.SelectedIndexChanged += new EventHandler(lstSelection_SelectedIndexChanged);
             lstGesture = new ListBox();
+            lstGesture.Name = "lstGesture";
             lstGesture.SetBounds(224, 12, 160, 160);
             lstGesture.Items.AddRange(GestureTypeNames);
             lstGesture.SelectedIndexChanged += new EventHandler(lstSelection_SelectedIndexChanged);
