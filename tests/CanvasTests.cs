@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Drawing.Printing;
 using System.IO;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -377,6 +378,35 @@ namespace Tests
                 return new TaskCompletionSource<bool>().Task;
             });
             Assert.True(main.IsDisposed);
+        }
+        [Fact]
+        public void PrintDrawsTheMergedImageAsItIsInLandscapeAndTurnedInPortrait()
+        {
+            TFormMain main = StartCanvas();
+            Run(main, async () =>
+            {
+                main.CurImage = new Bitmap(200, 100);
+                using (Graphics graphics = Graphics.FromImage(main.CurImage))
+                {
+                    graphics.Clear(Color.Blue);
+                    graphics.FillRectangle(Brushes.Red, 0, 0, 100, 100);
+                }
+                PrintDocument document = (PrintDocument)Private(main, "prdDoc");
+                PreviewPrintController preview = new PreviewPrintController();
+                document.PrintController = preview;
+
+                document.DefaultPageSettings.Landscape = true;
+                document.Print();
+                Bitmap page = (Bitmap)preview.GetPreviewPageInfo()[0].Image;
+                Assert.Equal(Color.Red.ToArgb(), page.GetPixel(page.Width / 4, page.Height / 2).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), page.GetPixel(page.Width * 3 / 4, page.Height / 2).ToArgb());
+
+                document.DefaultPageSettings.Landscape = false;
+                document.Print();
+                page = (Bitmap)preview.GetPreviewPageInfo()[0].Image;
+                Assert.Equal(Color.Red.ToArgb(), page.GetPixel(page.Width / 2, page.Height / 4).ToArgb());
+                Assert.Equal(Color.Blue.ToArgb(), page.GetPixel(page.Width / 2, page.Height * 3 / 4).ToArgb());
+            });
         }
     }
 }

@@ -752,12 +752,15 @@ namespace Canvas
 		private void prdDoc_PrintPage(object sender, System.Drawing.Printing.PrintPageEventArgs e)
 		{
 			Bitmap PrintBitmap = null;
+
+			// Mono's printer Graphics reports an empty visible clip; Windows reports the page.
+			RectangleF PageRect = e.Graphics.VisibleClipBounds.IsEmpty ? (RectangleF)e.PageBounds : e.Graphics.VisibleClipBounds;
 			
 			// Portrait pages get a copy turned 90 degrees. Either way the image is stretched to
 			// the visible clip bounds, so its aspect ratio follows the page.
 			if(e.PageSettings.Landscape)
 			{
-				RectangleF rect = e.Graphics.VisibleClipBounds;
+				RectangleF rect = PageRect;
 				e.Graphics.DrawImage(CurImage, rect);
 			}
 			else
@@ -765,7 +768,7 @@ namespace Canvas
 				PrintBitmap = (Bitmap)CurImage.Clone();
 				PrintBitmap.RotateFlip(System.Drawing.RotateFlipType.Rotate90FlipNone);
 
-				RectangleF rect = e.Graphics.VisibleClipBounds;
+				RectangleF rect = PageRect;
 				e.Graphics.DrawImage(PrintBitmap, rect);
 			}
 		}
