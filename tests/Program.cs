@@ -57,6 +57,9 @@ namespace Tests
             {
                 form.Dispose();
             }
+            // The program's process would end here, and its mouse hook with it; the test host goes
+            // on, so the hook's message filter is dropped (Mono keeps them in this list).
+            ((System.Collections.IList)typeof(Application).GetField("message_filters", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null)).Clear();
             if (error != null)
             {
                 throw new Exception("The test failed inside the program: " + error.Message, error);
