@@ -299,7 +299,8 @@ namespace Canvas
         /// </summary>
         public void DrawImageOnPaint(Bitmap PaintImage)
         {
-            // A paint still pending from a show would clear the window after the drawing.
+            // Under X11 a window just shown is painted when its expose arrives, which would clear
+            // this drawing, so the pending events are handled first.
             Application.DoEvents();
             PaintDcGraphics = CreateGraphics();
             PaintDcGraphics.DrawImage(PaintImage, 0, 0, PaintImage.Width, PaintImage.Height);
