@@ -34,6 +34,7 @@ namespace Tests
             {
                 TFormAdjust adjust = Choose(main, 1, 3);
                 await Wait();
+                Assert.False(main.IsModified);
                 Assert.Equal("Web Browser", Find<TextBox>(adjust, "txtApp").Text);
                 Assert.Equal("Flick Right", Find<TextBox>(adjust, "txtGesture").Text);
                 Button knob = Find<Button>(adjust, "btnPoint");
@@ -43,6 +44,7 @@ namespace Tests
                 await Drag(Center(knob), bar.PointToScreen(new Point(bar.Width + 60, 0)));
                 Assert.Equal("100", ((string[])main.SensitiveList[1])[3]);
                 Assert.Equal(100, main.CurSensitivity);
+                Assert.True(main.IsModified);
                 await Drag(Center(knob), bar.PointToScreen(new Point(-60, 0)));
                 Assert.Equal("0", ((string[])main.SensitiveList[1])[3]);
 
@@ -51,6 +53,12 @@ namespace Tests
                 Assert.Equal("50", ((string[])main.SensitiveList[0])[3]);
                 Choose(main, 1, 3);
                 Assert.Equal(KnobLeft(adjust, 0), knob.Left);
+
+                // 33 puts the knob where a drag would read 32; showing it must not store that.
+                ((string[])main.SensitiveList[2])[3] = "33";
+                Choose(main, 2, 3);
+                Assert.Equal(KnobLeft(adjust, 33), knob.Left);
+                Assert.Equal("33", ((string[])main.SensitiveList[2])[3]);
             });
         }
 

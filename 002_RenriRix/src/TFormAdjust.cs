@@ -205,8 +205,8 @@ namespace RenriRix
                 if (CurSensitivity != ((btnPoint.Left - picAdjustBar.Left) * 100) / (picAdjustBar.Width - btnPoint.Width))
                 {
                     // Knob travel is bar width minus knob width: 321 - 39 = 282, so 50 gives Left
-                    // = 77 + 141 = 218. Setting Left raises Move, which stores the value back, so
-                    // the check above skips it when the knob already matches.
+                    // = 77 + 141 = 218. Setting Left raises Move, which stores only a drag, so the
+                    // shown value stays as stored.
                     btnPoint.Left = picAdjustBar.Left + ((picAdjustBar.Width - btnPoint.Width) * CurSensitivity / 100);
                 }
             }
@@ -269,9 +269,10 @@ namespace RenriRix
         private void btnPoint_Move(object sender, EventArgs e)
         {
             // save sensitivity
-            if (-1 != CurApp && frmMain != null)
+            if (-1 != CurApp && frmMain != null && IsDragAdjustPoint)
             {
-                // CurApp is -1 until SetAdustParam runs, so moves before that are not saved.
+                // CurApp is -1 until SetAdustParam runs, so moves before that are not saved, nor
+                // are the moves SetAdustParam makes.
                 // Division truncates: Left 218 gives 141 * 100 / 282 = 50, and the range is 0 to
                 // 100.
                 CurSensitivity = ((btnPoint.Left - picAdjustBar.Left) * 100) / (picAdjustBar.Width - btnPoint.Width);
@@ -283,7 +284,7 @@ namespace RenriRix
                 ((string[])frmMain.SensitiveList[CurApp])[CurGestureType - 1] = StrTemp;
 
                 frmMain.CurSensitivity = CurSensitivity;
-                frmMain.IsModified = false;
+                frmMain.IsModified = true;
             }
         }
 
