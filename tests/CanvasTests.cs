@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.IO;
@@ -379,6 +380,19 @@ namespace Tests
             });
             Assert.True(main.IsDisposed);
         }
+
+        [Fact]
+        public void AnExitCallIsNotRefusedByAnyWindow()
+        {
+            TFormMain main = StartCanvas();
+            CancelEventArgs exit = new CancelEventArgs();
+            Run(main, async () =>
+            {
+                Application.Exit(exit);
+                Assert.False(exit.Cancel);
+            });
+        }
+
         [Fact]
         public void PrintDrawsTheMergedImageAsItIsInLandscapeAndTurnedInPortrait()
         {

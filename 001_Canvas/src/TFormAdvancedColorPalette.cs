@@ -703,15 +703,10 @@ namespace Canvas
 
         private void TFormAdvancedColorPalette_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // A user close also closes the main form. Any other close reason is cancelled, so this
-            // form stays alive and is only hidden.
+            // A user close also closes the main form.
             if (e.CloseReason == CloseReason.UserClosing)
             {
                 this.frmMain.Close();
-            }
-            else
-            {
-                e.Cancel = true;
             }
         }
 

@@ -432,15 +432,10 @@ namespace Canvas
 
 		private void TFormBrowse_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
-			// Only a user close is passed on, and it closes the main form. Every other close
-			// request is cancelled.
+			// A user close also closes the main form.
 			if (CloseReason.UserClosing == e.CloseReason)
 			{
 				frmMain.Close();
-			}
-			else
-			{
-				e.Cancel = true;
 			}
 		}
 	}

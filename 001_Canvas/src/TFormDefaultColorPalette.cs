@@ -327,15 +327,10 @@ namespace Canvas
 
         private void TFormDefaultColorPalette_FormClosing(object sender, FormClosingEventArgs e)
         {
-            // Only a user close goes ahead, and it also closes the main form. Every other close
-            // reason is cancelled, so the panel stays alive.
+            // A user close also closes the main form.
             if (CloseReason.UserClosing == e.CloseReason)
             {
                 this.frmMain.Close();
-            }
-            else
-            {
-                e.Cancel = true;
             }
         }
 

@@ -241,14 +241,10 @@ namespace Canvas
 
 		private void TFormEraserSize_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			// A user close of this panel closes the main form. Other close reasons are cancelled.
+			// A user close of this panel closes the main form.
 			if (CloseReason.UserClosing == e.CloseReason)
 			{
 				this.frmMain.Close();
-			}
-			else
-			{
-				e.Cancel = true;
 			}
 		}
 

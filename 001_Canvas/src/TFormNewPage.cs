@@ -261,14 +261,10 @@ namespace Canvas
 
 		private void TFormNewPage_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			// A user close closes the main form. Any other close request is cancelled.
+			// A user close closes the main form.
 			if (CloseReason.UserClosing == e.CloseReason)
 			{
 				this.frmMain.Close();
-			}
-			else
-			{
-				e.Cancel = true;
 			}
 		}
 

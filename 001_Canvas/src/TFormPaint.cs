@@ -366,18 +366,13 @@ namespace Canvas
         }
 
         /// <summary>
-        /// A user close shuts the whole program through the main form. Any other close reason is
-        /// cancelled, so this form is never closed on its own.
+        /// A user close shuts the whole program through the main form.
         /// </summary>
         private void TFormPaint_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
             if (CloseReason.UserClosing == e.CloseReason)
             {
                 frmMain.Close();
-            }
-            else
-            {
-                e.Cancel = true;
             }
         }
 

@@ -315,18 +315,13 @@ namespace Canvas
         }
 
         /// <summary>
-        /// Same rule as TFormPaint: a user close ends the program and any other close reason is
-        /// cancelled.
+        /// Same rule as TFormPaint: a user close ends the program.
         /// </summary>
         private void TFormPaintDc_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
             if (CloseReason.UserClosing == e.CloseReason)
             {
                 TFormPaint.frmMain.Close();
-            }
-            else
-            {
-                e.Cancel = true;
             }
         }
 

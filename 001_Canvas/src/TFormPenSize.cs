@@ -214,15 +214,10 @@ namespace Canvas
 
 		private void TFormPenSize_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			// Closing this panel by hand closes the whole main form. Any other close request is
-			// cancelled, so the panel survives.
+			// Closing this panel by hand closes the whole main form.
 			if (CloseReason.UserClosing == e.CloseReason)
 			{
 				this.frmMain.Close();
-			}
-			else
-			{
-				e.Cancel = true;
 			}
 		}
 

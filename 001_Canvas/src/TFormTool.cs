@@ -355,18 +355,13 @@ namespace Canvas
         }
 
         /// <summary>
-        /// A user close ends the program through the main form. Any other close reason is
-        /// cancelled.
+        /// A user close ends the program through the main form.
         /// </summary>
         private void TFormTool_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
         {
             if (CloseReason.UserClosing == e.CloseReason)
             {
                 frmMain.Close();
-            }
-            else
-            {
-                e.Cancel = true;
             }
         }
     }
