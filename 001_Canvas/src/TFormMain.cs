@@ -739,14 +739,19 @@ namespace Canvas
 			
 			CurImage = frmPaint.GetMergedImage();
 			
-			if (DialogResult.OK==dlgPrint.ShowDialog())
+			try
 			{
-				prdDoc.Print();
+				if (DialogResult.OK==dlgPrint.ShowDialog())
+				{
+					prdDoc.Print();
+				}
 			}
-
-			picPrint.Image = PrintImageOff;
+			finally
+			{
+				picPrint.Image = PrintImageOff;
 			
-			TFormPaint.frmPaintDc.IsBlocked = false;
+				TFormPaint.frmPaintDc.IsBlocked = false;
+			}
 		}
 
 		private void prdDoc_PrintPage(object sender, System.Drawing.Printing.PrintPageEventArgs e)
@@ -799,6 +804,8 @@ namespace Canvas
 				// was.
 				MessageBox.Show("You don't have the permission writing this file.\n\nPlease choose another location!",
 					"Warning!", MessageBoxButtons.OK);
+				// The dialog stays open so that another location can be chosen.
+				e.Cancel = true;
 			}
 		}
 
