@@ -442,6 +442,10 @@ namespace Canvas
             // The bar bitmap is recreated at the bar's new size. SetColorBar draws through
             // ColorBarGraphics, which is created only here, so this must run before any marker
             // drag.
+            if (this.ColorBarGraphics != null)
+            {
+                this.ColorBarGraphics.Dispose();
+            }
             this.ColorBarBitmap = new Bitmap(this.picColorBar.Width, this.picColorBar.Height);
             this.ColorBarGraphics = Graphics.FromImage(this.ColorBarBitmap);
             this.SetColorBar();

@@ -395,6 +395,7 @@ namespace Canvas
 				Graphics CurGraph = Graphics.FromImage(CurBitmap);
 				Rectangle CurRec = new Rectangle(0, 0, ScreenWidth, ScreenHeight);
 				CurGraph.DrawImage(CurImage, CurRec);
+				CurGraph.Dispose();
 				CurImage = CurBitmap;
 
 				// Resize frmPaint.CurBackImage
@@ -404,6 +405,7 @@ namespace Canvas
 					CurGraph = Graphics.FromImage(CurBitmap);
 					Rectangle PaintRec = new Rectangle(0, 0, ScreenWidth, ScreenHeight);
 					CurGraph.DrawImage(frmPaint.CurBackImage, PaintRec);
+					CurGraph.Dispose();
 					frmPaint.CurBackImage = CurBitmap;
 					// The form gets its own clone, so CurBackImage and BackgroundImage never share
 					// one bitmap.
@@ -417,6 +419,7 @@ namespace Canvas
 					CurGraph = Graphics.FromImage(CurBitmap);
 					Rectangle ImageRec = new Rectangle(0, 0, ScreenWidth, ScreenHeight);
 					CurGraph.DrawImage((Bitmap)ImageList[i], ImageRec);
+					CurGraph.Dispose();
 					ImageList[i] = CurBitmap;
 
 					// BackImageList must have an entry for every index of ImageList, even if that
@@ -428,6 +431,7 @@ namespace Canvas
 						CurGraph = Graphics.FromImage(CurBitmap);
 						Rectangle BackImageRec = new Rectangle(0, 0, ScreenWidth, ScreenHeight);
 						CurGraph.DrawImage((Bitmap)BackImageList[i], BackImageRec);
+						CurGraph.Dispose();
 						BackImageList[i] = CurBitmap;
 					}
 				}
@@ -574,6 +578,10 @@ namespace Canvas
 			Bitmap ScreenShot = CanvasTool.CaptureTool.GetDesktopWindowCaptureAsBitmap();
 			Rectangle CapRect = new Rectangle(0, 0, CapWidth, CapHeight);
 			ScreenGraph.DrawImage(ScreenShot, CapRect, 0, 0, CapWidth, CapHeight, GraphicsUnit.Pixel, imageattr);
+			ScreenGraph.Dispose();
+			ScreenShot.Dispose();
+			WhiteBrush.Dispose();
+			imageattr.Dispose();
 
 			return CapScreen;
 		}
@@ -591,6 +599,7 @@ namespace Canvas
 			Graphics ScaleGraph = Graphics.FromImage(ScaleImage);
 			Rectangle ScaleRect = new Rectangle(0, 0, DestWidth, DestHeight);
 			ScaleGraph.DrawImage(Pic.ErrorImage, ScaleRect);
+			ScaleGraph.Dispose();
 			Pic.Image = ScaleImage;
 		}
 
@@ -608,10 +617,12 @@ namespace Canvas
 			ScaleGraph = Graphics.FromImage(ImageOn);
 			Rectangle ScaleRectOn = new Rectangle(0, 0, DestWidth, DestHeight);
 			ScaleGraph.DrawImage(Pic.InitialImage, ScaleRectOn);
+			ScaleGraph.Dispose();
 
 			ScaleGraph = Graphics.FromImage(ImageOff);
 			Rectangle ScaleRectOff = new Rectangle(0, 0, DestWidth, DestHeight);
 			ScaleGraph.DrawImage(Pic.ErrorImage, ScaleRectOff);
+			ScaleGraph.Dispose();
 
 			Pic.Image = ImageOff;
 		}
@@ -775,6 +786,7 @@ namespace Canvas
 
 				RectangleF rect = PageRect;
 				e.Graphics.DrawImage(PrintBitmap, rect);
+				PrintBitmap.Dispose();
 			}
 		}
 

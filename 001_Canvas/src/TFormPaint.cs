@@ -233,7 +233,7 @@ namespace Canvas
             Bitmap ReturnImage = null;
             Graphics BackImgGraphics = null;
 
-            if (this.BackgroundImage != null) // Already have Background image 
+            if (CurBackImage != null) // Already have Background image 
             {
                 ReturnImage = (Bitmap)CurBackImage.Clone();
             }
@@ -242,8 +242,13 @@ namespace Canvas
                 ReturnImage = new Bitmap(this.Width, this.Height);
                 BackImgGraphics = Graphics.FromImage(ReturnImage);
                 Color BackColor = this.BackColor;
+                if (BackColorBrush != null)
+                {
+                    BackColorBrush.Dispose();
+                }
                 BackColorBrush = new SolidBrush(BackColor);
                 BackImgGraphics.FillRectangle(BackColorBrush, 0, 0, this.Width, this.Height);
+                BackImgGraphics.Dispose();
             }
             return ReturnImage;
         }
@@ -273,6 +278,8 @@ namespace Canvas
                 Rectangle DestRect = new Rectangle(0, 0, this.Width, this.Height);
                 MergedGraphic.DrawImage(ForeImg, DestRect, 0, 0, this.Width, this.Height, GraphicsUnit.Pixel, MergeAttr);
             }
+            MergedGraphic.Dispose();
+            ForeImg.Dispose();
             return ReturnMergedImg;
         }
 
@@ -292,6 +299,8 @@ namespace Canvas
             MergedGraphic = Graphics.FromImage(ReturnMergedImg);
             Rectangle DestRect = new Rectangle(0, 0, this.Width, this.Height);
             MergedGraphic.DrawImage(ForeImg, DestRect, 0, 0, this.Width, this.Height, GraphicsUnit.Pixel, MergeAttr);
+            MergedGraphic.Dispose();
+            ForeImg.Dispose();
     
             return ReturnMergedImg;
         }

@@ -304,6 +304,7 @@ namespace Canvas
             Application.DoEvents();
             PaintDcGraphics = CreateGraphics();
             PaintDcGraphics.DrawImage(PaintImage, 0, 0, PaintImage.Width, PaintImage.Height);
+            PaintDcGraphics.Dispose();
         }
 
         /// <summary>
