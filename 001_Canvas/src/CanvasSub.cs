@@ -21,11 +21,9 @@ namespace Canvas
 				ErrorImage = picOrg.ErrorImage;
 				Image = picOrg.Image;
 				InitialImage = picOrg.InitialImage;
-				System.Drawing.Point tempLocation = picOrg.Location;
-				this.Location = tempLocation;
+				this.Location = picOrg.Location;
 				this.Name = picOrg.Name;
-				System.Drawing.Size tempSize = picOrg.Size;
-				this.Size = tempSize;
+				this.Size = picOrg.Size;
 				TabIndex = picOrg.TabIndex;
 				TabStop = picOrg.TabStop;
 				success = true;
@@ -43,7 +41,7 @@ namespace Canvas
 		public TPictureBoxNoTouchPointer()
 		{
 		}
-		private void Class_Terminate_Renamed()
+		private void Class_Terminate()
 		{
 		}
 		protected override void WndProc(ref Message m)
@@ -52,8 +50,7 @@ namespace Canvas
 			// the base, switches off touch feedback for this control.
 			if (m.Msg == WM_TABLET_QUERYSYSTEMGESTURESTATUS)
 			{
-				IntPtr rtnVal = new IntPtr(TABLET_DISABLE_TOUCHUIFORCEOFF);
-				m.Result = rtnVal;
+				m.Result = new IntPtr(TABLET_DISABLE_TOUCHUIFORCEOFF);
 			}
 			else
 			{
@@ -66,7 +63,7 @@ namespace Canvas
 			{
 				try
 				{
-					Class_Terminate_Renamed();
+					Class_Terminate();
 				}
 				finally
 				{
