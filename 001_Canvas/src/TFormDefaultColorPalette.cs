@@ -368,8 +368,8 @@ namespace Canvas
         {
             if (!TFormPaint.frmPaintDc.IsBlocked)
             {
-                // Pen mode 3 is left through the tool form before the colour changes.
-                if (3 == TFormMain.s_PenMode)
+                // The eraser is left through the tool form before the colour changes.
+                if (TFormTool.ERASER == TFormMain.s_PenMode)
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
@@ -384,7 +384,7 @@ namespace Canvas
         {
             if (!TFormPaint.frmPaintDc.IsBlocked)
             {
-                if (3 == TFormMain.s_PenMode)
+                if (TFormTool.ERASER == TFormMain.s_PenMode)
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
@@ -396,7 +396,7 @@ namespace Canvas
         {
             if (!TFormPaint.frmPaintDc.IsBlocked)
             {
-                if (3 == TFormMain.s_PenMode)
+                if (TFormTool.ERASER == TFormMain.s_PenMode)
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
@@ -408,7 +408,7 @@ namespace Canvas
         {
             if (!TFormPaint.frmPaintDc.IsBlocked)
             {
-                if (3 == TFormMain.s_PenMode)
+                if (TFormTool.ERASER == TFormMain.s_PenMode)
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
@@ -420,7 +420,7 @@ namespace Canvas
         {
             if (!TFormPaint.frmPaintDc.IsBlocked)
             {
-                if (3 == TFormMain.s_PenMode)
+                if (TFormTool.ERASER == TFormMain.s_PenMode)
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
@@ -432,7 +432,7 @@ namespace Canvas
         {
             if (!TFormPaint.frmPaintDc.IsBlocked)
             {
-                if (3 == TFormMain.s_PenMode)
+                if (TFormTool.ERASER == TFormMain.s_PenMode)
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
@@ -444,7 +444,7 @@ namespace Canvas
         {
             if (!TFormPaint.frmPaintDc.IsBlocked)
             {
-                if (3 == TFormMain.s_PenMode)
+                if (TFormTool.ERASER == TFormMain.s_PenMode)
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
@@ -456,7 +456,7 @@ namespace Canvas
         {
             if (!TFormPaint.frmPaintDc.IsBlocked)
             {
-                if (3 == TFormMain.s_PenMode)
+                if (TFormTool.ERASER == TFormMain.s_PenMode)
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
@@ -468,7 +468,7 @@ namespace Canvas
         {
             if (!TFormPaint.frmPaintDc.IsBlocked)
             {
-                if (3 == TFormMain.s_PenMode)
+                if (TFormTool.ERASER == TFormMain.s_PenMode)
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
@@ -489,7 +489,7 @@ namespace Canvas
                 // ARGB.
                 if (Color.FromArgb(0xf7, 0xf7, 0xf7) == ((Form) this.frmMain.frmPaint).BackColor)
                 {
-                    if (3 == TFormMain.s_PenMode)
+                    if (TFormTool.ERASER == TFormMain.s_PenMode)
                     {
                         this.frmMain.frmTool.BackToDrawMode();
                     }

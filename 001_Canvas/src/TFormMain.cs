@@ -114,9 +114,9 @@ namespace Canvas
 				this.BackImageList = new ArrayList();
 				this.OpacityList = new ArrayList();
 
-				// Starts in pen mode 2. ChangeLayout(2) shows neither the pen size form nor the
-				// eraser size form for this mode.
-				s_PenMode = 2;
+				// Starts with the brush. ChangeLayout(TFormTool.DRAW) shows neither the pen size
+				// form nor the eraser size form for this mode.
+				s_PenMode = TFormTool.BRUSH;
 				s_CurColor = 0xFF8080;
 				CurPencilSize = 10;
 				CurEraserSize = 10;
@@ -347,8 +347,8 @@ namespace Canvas
 			// Scale factors are relative to a 1280x800 design layout. At 1920x1080, WidthRate is
 			// 1.5 and HeightRate is 1.35, so the 55x78 mouse button becomes 82x105 after
 			// truncation.
-			double WidthRate = (double)ScreenWidth / (double)1280;
-			double HeightRate = (double)ScreenHeight / (double)800;		
+			double WidthRate = (double)ScreenWidth / 1280;
+			double HeightRate = (double)ScreenHeight / 800;		
 
 			int PicHeight = (int)(78 * HeightRate); // All controls on the top bar are with the same height
 			// The image for resizing resolution scale
@@ -366,13 +366,13 @@ namespace Canvas
 			PrintImageOn = new Bitmap((int)(91 * WidthRate), PicHeight);			
 
 			// Resize all the controls on the top bar
-			ChangePicSize(picFinish, (int)((67) * WidthRate), PicHeight);
+			ChangePicSize(picFinish, (int)(67 * WidthRate), PicHeight);
 			ChangePicSize(picMouse, (int)(55 * WidthRate), PicHeight, MouseImageOn, MouseImageOff);
-			ChangePicSize(picPen, (int)((68) * WidthRate), PicHeight, PenImageOn, PenImageOff);
-			ChangePicSize(picNew, (int)((70) * WidthRate), PicHeight, NewImageOn, NewImageOff);
-			ChangePicSize(picBrowse, (int)((70) * WidthRate), PicHeight, BrowseImageOn, BrowseImageOff);
-			ChangePicSize(picSave, (int)((64) * WidthRate), PicHeight, SaveImageOn, SaveImageOff);
-			ChangePicSize(picPrint, (int)((91) * WidthRate), PicHeight, PrintImageOn, PrintImageOff);
+			ChangePicSize(picPen, (int)(68 * WidthRate), PicHeight, PenImageOn, PenImageOff);
+			ChangePicSize(picNew, (int)(70 * WidthRate), PicHeight, NewImageOn, NewImageOff);
+			ChangePicSize(picBrowse, (int)(70 * WidthRate), PicHeight, BrowseImageOn, BrowseImageOff);
+			ChangePicSize(picSave, (int)(64 * WidthRate), PicHeight, SaveImageOn, SaveImageOff);
+			ChangePicSize(picPrint, (int)(91 * WidthRate), PicHeight, PrintImageOn, PrintImageOff);
 
 			// Relocate all the controls on the top bar
 			picMouse.Left = picFinish.Right - 1;
@@ -425,7 +425,7 @@ namespace Canvas
 					// BackImageList must have an entry for every index of ImageList, even if that
 					// entry is null. Null entries are skipped, while a shorter list would throw
 					// here.
-					if((Bitmap)BackImageList[i] != null)
+					if(BackImageList[i] != null)
 					{
 						CurBitmap = new Bitmap(ScreenWidth, ScreenHeight);
 						CurGraph = Graphics.FromImage(CurBitmap);
@@ -473,15 +473,15 @@ namespace Canvas
 					frmTool.Show();
 					frmNewPage.Hide();
 					frmBrowse.Hide();
-					// Pen mode 1 shows the pen size form and mode 3 the eraser size form. Any
+					// The pen shows the pen size form and the eraser the eraser size form. Any
 					// other mode hides both.
 					switch(TFormMain.s_PenMode)
 					{
-						case 1:
+						case TFormTool.PEN:
 							frmPenSize.Show();
 							frmEraserSize.Hide();
 							break;
-						case 3:
+						case TFormTool.ERASER:
 							frmPenSize.Hide();
 							frmEraserSize.Show();
 							break;
@@ -569,8 +569,7 @@ namespace Canvas
 			
 			ImageAttributes imageattr = new ImageAttributes();
 			Color key = Color.FromArgb(247, 247, 247);
-			Color color = Color.FromArgb(247, 247, 247);
-			imageattr.SetColorKey(color, key);
+			imageattr.SetColorKey(key, key);
 
 			Graphics ScreenGraph = Graphics.FromImage(CapScreen);
 			ScreenGraph.FillRectangle(WhiteBrush, 0, 0, CapWidth, CapHeight);			
@@ -643,7 +642,7 @@ namespace Canvas
 			
 			if(!Module1.bt)
 			{
-				this.ChangeLayout(2);
+				this.ChangeLayout(TFormTool.DRAW);
 				frmTool.OpenDefaultColorPane();
 				Module1.bt=true;
 			}
@@ -698,7 +697,7 @@ namespace Canvas
 				return;
 			}
 
-			ChangeLayout(2);
+			ChangeLayout(TFormTool.DRAW);
 		}
 
 		private void picNew_Click(object sender, System.EventArgs e)
@@ -776,25 +775,20 @@ namespace Canvas
 			// the visible clip bounds, so its aspect ratio follows the page.
 			if(e.PageSettings.Landscape)
 			{
-				RectangleF rect = PageRect;
-				e.Graphics.DrawImage(CurImage, rect);
+				e.Graphics.DrawImage(CurImage, PageRect);
 			}
 			else
 			{
 				PrintBitmap = (Bitmap)CurImage.Clone();
 				PrintBitmap.RotateFlip(System.Drawing.RotateFlipType.Rotate90FlipNone);
 
-				RectangleF rect = PageRect;
-				e.Graphics.DrawImage(PrintBitmap, rect);
+				e.Graphics.DrawImage(PrintBitmap, PageRect);
 				PrintBitmap.Dispose();
 			}
 		}
 
 		private void dlgSave_FileOk(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			Exception m_Exp = null;
-			string m_Msg = null;			
-			
 			try
 			{
 				// FilterIndex is 1-based, and 1 is the JPEG entry in the filter string. Any other
@@ -807,11 +801,8 @@ namespace Canvas
 				// Clears the name so the next save dialog starts empty.
 				dlgSave.FileName = "";
 			}
-			catch(Exception ee)
+			catch(Exception)
 			{
-				m_Exp = ee;
-				m_Msg = m_Exp.ToString();
-			
 				// Every save failure shows this same permission message, whatever the exception
 				// was.
 				MessageBox.Show("You don't have the permission writing this file.\n\nPlease choose another location!",

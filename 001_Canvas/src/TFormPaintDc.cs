@@ -12,10 +12,8 @@ namespace Canvas
         /// </summary>
         private const int WM_TABLET_QUERYSYSTEMGESTURESTATUS = 0x2CC;
         /// <summary>
-        /// Pen modes stored in TFormMain.s_PenMode, and the brush's own stroke width.
+        /// The brush's own stroke width.
         /// </summary>
-        private const int BRUSH = 2;
-        private const int ERASER = 3;
         private const int BRUSH_SIZE = 20;
 
         private System.ComponentModel.IContainer components;
@@ -170,12 +168,12 @@ namespace Canvas
                         // s_CurColor is a COLORREF; the eraser paints the key colour back.
                         Color PenColor = ColorTranslator.FromWin32((int)TFormMain.s_CurColor);
                         int PenWidth = TFormPaint.frmMain.CurPencilSize;
-                        if (ERASER == TFormMain.s_PenMode)
+                        if (TFormTool.ERASER == TFormMain.s_PenMode)
                         {
                             PenColor = Color.FromArgb(247, 247, 247);
                             PenWidth = TFormPaint.frmMain.CurEraserSize;
                         }
-                        else if (BRUSH == TFormMain.s_PenMode)
+                        else if (TFormTool.BRUSH == TFormMain.s_PenMode)
                         {
                             PenWidth = BRUSH_SIZE;
                         }

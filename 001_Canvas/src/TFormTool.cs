@@ -9,14 +9,14 @@ namespace Canvas
         /// <summary>
         /// Pen modes stored in TFormMain.s_PenMode.
         /// </summary>
-        private const int PEN = 1;
-        private const int BRUSH = 2;
-        private const int ERASER = 3;
+        public const int PEN = 1;
+        public const int BRUSH = 2;
+        public const int ERASER = 3;
         /// <summary>
         /// Layout mode for ChangeLayout. It is separate from the pen modes even though it shares
         /// BRUSH's value.
         /// </summary>
-        private const int DRAW = 2;
+        public const int DRAW = 2;
 
         private System.Windows.Forms.PictureBox picPencil;
         private System.Windows.Forms.PictureBox picBrush;
