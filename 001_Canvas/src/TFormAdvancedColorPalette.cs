@@ -368,70 +368,70 @@ namespace Canvas
             // Scale factors against a 1280x800 design layout, applied to every designer size and
             // position. At 1920x1200 both factors are 1.5, so the 433x600 background becomes
             // 649x900.
-            double num = (double)Module1.bl / 1280.0;
-            double num2 = (double)Module1.bk / 800.0;
-            this.frmMain.ChangePicSize(this.picAdvancedColorPalette, (int)(433.0 * num), (int)(600.0 * num2));
-            this.frmMain.ChangePicSize(this.picColor, (int)(252.0 * num), (int)(201.0 * num2));
-            this.frmMain.ChangePicSize(this.picOk, (int)(93.0 * num), (int)(61.0 * num2));
-            this.frmMain.ChangePicSize(this.picColorPoint, (int)(26.0 * num), (int)(27.0 * num2));
-            this.frmMain.ChangePicSize(this.picColorBarPoint, (int)(16.0 * num), (int)(16.0 * num2));
-            this.picWhite.Width = (int)(91.0 * num);
-            this.picColorCandidate.Width = (int)(91.0 * num);
-            this.picBlack.Width = (int)(91.0 * num);
-            this.picColorBar.Width = (int)(19.0 * num);
-            this.picWhite.Height = (int)(37.0 * num2);
-            this.picColorCandidate.Height = (int)(37.0 * num2);
-            this.picBlack.Height = (int)(37.0 * num2);
+            double xScale = Module1.bl / 1280.0;
+            double yScale = Module1.bk / 800.0;
+            this.frmMain.ChangePicSize(this.picAdvancedColorPalette, (int)(433.0 * xScale), (int)(600.0 * yScale));
+            this.frmMain.ChangePicSize(this.picColor, (int)(252.0 * xScale), (int)(201.0 * yScale));
+            this.frmMain.ChangePicSize(this.picOk, (int)(93.0 * xScale), (int)(61.0 * yScale));
+            this.frmMain.ChangePicSize(this.picColorPoint, (int)(26.0 * xScale), (int)(27.0 * yScale));
+            this.frmMain.ChangePicSize(this.picColorBarPoint, (int)(16.0 * xScale), (int)(16.0 * yScale));
+            this.picWhite.Width = (int)(91.0 * xScale);
+            this.picColorCandidate.Width = (int)(91.0 * xScale);
+            this.picBlack.Width = (int)(91.0 * xScale);
+            this.picColorBar.Width = (int)(19.0 * xScale);
+            this.picWhite.Height = (int)(37.0 * yScale);
+            this.picColorCandidate.Height = (int)(37.0 * yScale);
+            this.picBlack.Height = (int)(37.0 * yScale);
             // The bar copies the field's height and, below, its Top, so bar row y matches field
             // row y. MoveColorBarPoint relies on this when it feeds the bar position into the
             // field marker.
             this.picColorBar.Height = this.picColor.Height;
-            int num3 = (int)(50.0 * num);
-            int num4 = (int)(50.0 * num2);
-            this.picColor1.Width = num3;
-            this.picColor2.Width = num3;
-            this.picColor3.Width = num3;
-            this.picColor4.Width = num3;
-            this.picColor5.Width = num3;
-            this.picColor6.Width = num3;
-            this.picColor7.Width = num3;
-            this.picColor8.Width = num3;
-            this.picColor1.Height = num4;
-            this.picColor2.Height = num4;
-            this.picColor3.Height = num4;
-            this.picColor4.Height = num4;
-            this.picColor5.Height = num4;
-            this.picColor6.Height = num4;
-            this.picColor7.Height = num4;
-            this.picColor8.Height = num4;
-            this.picWhite.Left = (int)(72.0 * num);
-            this.picColorCandidate.Left = (int)(171.0 * num);
-            this.picBlack.Left = (int)(269.0 * num);
-            this.picColor.Left = (int)(69.0 * num);
-            this.picColorBar.Left = (int)(340.0 * num);
-            this.picOk.Left = (int)(170.0 * num);
-            this.picColor1.Left = (int)(74.0 * num);
-            this.picColor2.Left = (int)(74.0 * num);
-            this.picColor3.Left = (int)(153.0 * num);
-            this.picColor4.Left = (int)(153.0 * num);
-            this.picColor5.Left = (int)(230.0 * num);
-            this.picColor6.Left = (int)(230.0 * num);
-            this.picColor7.Left = (int)(308.0 * num);
-            this.picColor8.Left = (int)(308.0 * num);
-            this.picWhite.Top = (int)(48.0 * num2);
-            this.picColorCandidate.Top = (int)(48.0 * num2);
-            this.picBlack.Top = (int)(48.0 * num2);
-            this.picColor.Top = (int)(113.0 * num2);
+            int swatchWidth = (int)(50.0 * xScale);
+            int swatchHeight = (int)(50.0 * yScale);
+            this.picColor1.Width = swatchWidth;
+            this.picColor2.Width = swatchWidth;
+            this.picColor3.Width = swatchWidth;
+            this.picColor4.Width = swatchWidth;
+            this.picColor5.Width = swatchWidth;
+            this.picColor6.Width = swatchWidth;
+            this.picColor7.Width = swatchWidth;
+            this.picColor8.Width = swatchWidth;
+            this.picColor1.Height = swatchHeight;
+            this.picColor2.Height = swatchHeight;
+            this.picColor3.Height = swatchHeight;
+            this.picColor4.Height = swatchHeight;
+            this.picColor5.Height = swatchHeight;
+            this.picColor6.Height = swatchHeight;
+            this.picColor7.Height = swatchHeight;
+            this.picColor8.Height = swatchHeight;
+            this.picWhite.Left = (int)(72.0 * xScale);
+            this.picColorCandidate.Left = (int)(171.0 * xScale);
+            this.picBlack.Left = (int)(269.0 * xScale);
+            this.picColor.Left = (int)(69.0 * xScale);
+            this.picColorBar.Left = (int)(340.0 * xScale);
+            this.picOk.Left = (int)(170.0 * xScale);
+            this.picColor1.Left = (int)(74.0 * xScale);
+            this.picColor2.Left = (int)(74.0 * xScale);
+            this.picColor3.Left = (int)(153.0 * xScale);
+            this.picColor4.Left = (int)(153.0 * xScale);
+            this.picColor5.Left = (int)(230.0 * xScale);
+            this.picColor6.Left = (int)(230.0 * xScale);
+            this.picColor7.Left = (int)(308.0 * xScale);
+            this.picColor8.Left = (int)(308.0 * xScale);
+            this.picWhite.Top = (int)(48.0 * yScale);
+            this.picColorCandidate.Top = (int)(48.0 * yScale);
+            this.picBlack.Top = (int)(48.0 * yScale);
+            this.picColor.Top = (int)(113.0 * yScale);
             this.picColorBar.Top = this.picColor.Top;
-            this.picOk.Top = (int)(505.0 * num2);
-            this.picColor1.Top = (int)(352.0 * num2);
-            this.picColor2.Top = (int)(430.0 * num2);
-            this.picColor3.Top = (int)(352.0 * num2);
-            this.picColor4.Top = (int)(430.0 * num2);
-            this.picColor5.Top = (int)(352.0 * num2);
-            this.picColor6.Top = (int)(430.0 * num2);
-            this.picColor7.Top = (int)(352.0 * num2);
-            this.picColor8.Top = (int)(430.0 * num2);
+            this.picOk.Top = (int)(505.0 * yScale);
+            this.picColor1.Top = (int)(352.0 * yScale);
+            this.picColor2.Top = (int)(430.0 * yScale);
+            this.picColor3.Top = (int)(352.0 * yScale);
+            this.picColor4.Top = (int)(430.0 * yScale);
+            this.picColor5.Top = (int)(352.0 * yScale);
+            this.picColor6.Top = (int)(430.0 * yScale);
+            this.picColor7.Top = (int)(352.0 * yScale);
+            this.picColor8.Top = (int)(430.0 * yScale);
             this.Width = this.picAdvancedColorPalette.Right - 1;
             this.Height = this.picAdvancedColorPalette.Bottom;
             // Centres the form vertically in the band between frmMain.Height and the screen
@@ -559,9 +559,9 @@ namespace Canvas
             // The source is a one-pixel-wide column of the colour field under the marker's centre,
             // stretched across the bar's width. So the bar shows the shades lying vertically under
             // the marker. With Left=20 and Width=26 it copies column x=33.
-            Rectangle rectangle = new Rectangle(this.picColorPoint.Left + this.picColorPoint.Width / 2, 0, 1, this.picColorBar.Height);
-            Rectangle rectangle2 = new Rectangle(0, 0, this.picColorBar.Width, this.picColorBar.Height);
-            this.ColorBarGraphics.DrawImage(this.picColor.Image, rectangle2, rectangle, GraphicsUnit.Pixel);
+            Rectangle sourceRect = new Rectangle(this.picColorPoint.Left + this.picColorPoint.Width / 2, 0, 1, this.picColorBar.Height);
+            Rectangle destRect = new Rectangle(0, 0, this.picColorBar.Width, this.picColorBar.Height);
+            this.ColorBarGraphics.DrawImage(this.picColor.Image, destRect, sourceRect, GraphicsUnit.Pixel);
             this.picColorBar.Image = this.ColorBarBitmap;
         }
 
