@@ -206,22 +206,21 @@ namespace Canvas
 			}
 			Module1.ToolbarWidth = frmMain.ScreenWidth;
 			Module1.ToolbarHeight = frmMain.ScreenHeight;
-			int iPrevH;
-			// Scale factors against a 1280x800 layout. At 1920x1080, a = 1.5 and b = 1.35, so the
-			// previous button is 76 wide and 105 high.
-			double a = Module1.ToolbarWidth * 1.0 / 1280;
-			double b = Module1.ToolbarHeight * 1.0 / 800;
-			iPrevH = (int)(78 * b);
-			PreviousImageOff = new System.Drawing.Bitmap((int)(51 * a), iPrevH);
-			PreviousImageOn = new System.Drawing.Bitmap((int)(51 * a), iPrevH);
-			NextImageOff = new System.Drawing.Bitmap((int)(51 * a), iPrevH);
-			NextImageOn = new System.Drawing.Bitmap((int)(51 * a), iPrevH);
-			DeleteImageOff = new System.Drawing.Bitmap((int)(57 * a), iPrevH);
-			DeleteImageOn = new System.Drawing.Bitmap((int)(57 * a), iPrevH);
-			frmMain.ChangePicSize(picPrevious, (int)(51 * a), iPrevH, PreviousImageOn, PreviousImageOff);
-			frmMain.ChangePicSize(picSpace, (int)(68 * a), iPrevH);
-			frmMain.ChangePicSize(picNext, (int)(51 * a), iPrevH, NextImageOn, NextImageOff);
-			frmMain.ChangePicSize(picDelete, (int)(57 * a), iPrevH, DeleteImageOn, DeleteImageOff);
+			// Scale factors against a 1280x800 layout. At 1920x1080, dScaleX = 1.5 and dScaleY =
+			// 1.35, so the previous button is 76 wide and 105 high.
+			double dScaleX = Module1.ToolbarWidth * 1.0 / 1280;
+			double dScaleY = Module1.ToolbarHeight * 1.0 / 800;
+			int iPicHeight = (int)(78 * dScaleY);
+			PreviousImageOff = new System.Drawing.Bitmap((int)(51 * dScaleX), iPicHeight);
+			PreviousImageOn = new System.Drawing.Bitmap((int)(51 * dScaleX), iPicHeight);
+			NextImageOff = new System.Drawing.Bitmap((int)(51 * dScaleX), iPicHeight);
+			NextImageOn = new System.Drawing.Bitmap((int)(51 * dScaleX), iPicHeight);
+			DeleteImageOff = new System.Drawing.Bitmap((int)(57 * dScaleX), iPicHeight);
+			DeleteImageOn = new System.Drawing.Bitmap((int)(57 * dScaleX), iPicHeight);
+			frmMain.ChangePicSize(picPrevious, (int)(51 * dScaleX), iPicHeight, PreviousImageOn, PreviousImageOff);
+			frmMain.ChangePicSize(picSpace, (int)(68 * dScaleX), iPicHeight);
+			frmMain.ChangePicSize(picNext, (int)(51 * dScaleX), iPicHeight, NextImageOn, NextImageOff);
+			frmMain.ChangePicSize(picDelete, (int)(57 * dScaleX), iPicHeight, DeleteImageOn, DeleteImageOff);
 			// Each button starts one pixel inside the previous one's right edge, so neighbours
 			// overlap by one pixel.
 			picSpace.Left = picPrevious.Right - 1;
@@ -238,9 +237,8 @@ namespace Canvas
 		
 			int iCurPage = frmMain.CurPageIndex + 1;
 			lblCurPage.Text = iCurPage.ToString();
-			int iTotalPage;
 			// Adds one for the page shown on the paint form.
-			iTotalPage = frmMain.ImageList.Count + 1;
+			int iTotalPage = frmMain.ImageList.Count + 1;
 			lblTotalPage.Text = iTotalPage.ToString();
 		}
 
@@ -250,8 +248,7 @@ namespace Canvas
 			FitScreenResolution();
 			int iCurPage = frmMain.CurPageIndex + 1;
 			lblCurPage.Text = iCurPage.ToString();
-			int iTotalPage;
-			iTotalPage = frmMain.ImageList.Count + 1;
+			int iTotalPage = frmMain.ImageList.Count + 1;
 			lblTotalPage.Text = iTotalPage.ToString();
 			// The text is already set, so the AutoSize widths are current. The slash is centred on
 			// the spacer, with the two numbers 2 pixels to either side.
@@ -270,7 +267,7 @@ namespace Canvas
 			// before this one finishes.
 			if (TFormPaint.frmPaintDc.IsBlocked)
 				return;
-			if ((TFormPaint.frmPaintDc.IsBusy))
+			if (TFormPaint.frmPaintDc.IsBusy)
 				return;
 			TFormPaint.frmPaintDc.IsBusy = true;
 			
@@ -297,8 +294,7 @@ namespace Canvas
 				Color colTemp = (Color)frmMain.BackColorList[frmMain.CurPageIndex];
 				frmMain.BackColorList[frmMain.CurPageIndex] = frmMain.frmPaint.BackColor;
 				frmMain.frmPaint.BackColor = colTemp;
-				double dOpacity;
-				dOpacity = (double)frmMain.OpacityList[frmMain.CurPageIndex];
+				double dOpacity = (double)frmMain.OpacityList[frmMain.CurPageIndex];
 				frmMain.OpacityList[frmMain.CurPageIndex] = TFormPaint.frmPaintDc.Opacity;
 				TFormPaint.frmPaintDc.Opacity = dOpacity;
 				int iTemp = frmMain.CurPageIndex + 1;
@@ -314,7 +310,7 @@ namespace Canvas
 			Bitmap bmpImage = null;
 			if (TFormPaint.frmPaintDc.IsBlocked)
 				return;
-			if ((TFormPaint.frmPaintDc.IsBusy))
+			if (TFormPaint.frmPaintDc.IsBusy)
 				return;
 			TFormPaint.frmPaintDc.IsBusy = true;
 			
@@ -341,8 +337,7 @@ namespace Canvas
 				Color colTemp = (Color)frmMain.BackColorList[frmMain.CurPageIndex];
 				frmMain.BackColorList[frmMain.CurPageIndex] = frmMain.frmPaint.BackColor;
 				frmMain.frmPaint.BackColor = colTemp;
-				double dOpacity;
-				dOpacity = (double)frmMain.OpacityList[frmMain.CurPageIndex];
+				double dOpacity = (double)frmMain.OpacityList[frmMain.CurPageIndex];
 				frmMain.OpacityList[frmMain.CurPageIndex] = TFormPaint.frmPaintDc.Opacity;
 				TFormPaint.frmPaintDc.Opacity = dOpacity;
 				frmMain.CurPageIndex = frmMain.CurPageIndex + 1;
@@ -359,7 +354,7 @@ namespace Canvas
 		{
 			if (TFormPaint.frmPaintDc.IsBlocked)
 				return;
-			if ((TFormPaint.frmPaintDc.IsBusy))
+			if (TFormPaint.frmPaintDc.IsBusy)
 				return;
 			TFormPaint.frmPaintDc.IsBusy = true;
 			picDelete.Image = DeleteImageOn;
