@@ -78,8 +78,7 @@ namespace Canvas
 
 		private void InitializeComponent()
 		{
-			ComponentResourceManager resources;
-			resources = new ComponentResourceManager(typeof(TFormEraserSize));
+			ComponentResourceManager resources = new ComponentResourceManager(typeof(TFormEraserSize));
 			this.picAll = new PictureBox();
 			this.picEraserSize = new PictureBox();
 			this.picEraserSizePoint = new PictureBox();
@@ -149,11 +148,11 @@ namespace Canvas
 			Module1.bq = this.frmMain.ScreenHeight;
 			// This is the same 1280x800 reference layout as the pen panel. The 85 px button and
 			// 293 px track scale separately on X.
-			double iScaleX = ((double)Module1.br) / 1280;
-			double iScaleY = ((double)Module1.bq) / 800;
-			this.frmMain.ChangePicSize(this.picAll, (int)(85 * iScaleX), (int)(78 * iScaleY));
-			this.frmMain.ChangePicSize(this.picEraserSize, (int)(293 * iScaleX), (int)(78 * iScaleY));
-			this.frmMain.ChangePicSize(this.picEraserSizePoint, (int)(26 * iScaleX), (int)(27 * iScaleY));
+			double ScaleX = ((double)Module1.br) / 1280;
+			double ScaleY = ((double)Module1.bq) / 800;
+			this.frmMain.ChangePicSize(this.picAll, (int)(85 * ScaleX), (int)(78 * ScaleY));
+			this.frmMain.ChangePicSize(this.picEraserSize, (int)(293 * ScaleX), (int)(78 * ScaleY));
+			this.frmMain.ChangePicSize(this.picEraserSizePoint, (int)(26 * ScaleX), (int)(27 * ScaleY));
 			// Each picture overlaps the previous one by one pixel, and the form width drops the
 			// last pixel column, so no seam shows between images.
 			this.picEraserSize.Left = this.picAll.Right - 1;

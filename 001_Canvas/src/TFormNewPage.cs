@@ -65,8 +65,7 @@ namespace Canvas
 
 		private void InitializeComponent()
 		{
-			ComponentResourceManager resources;
-			resources = new ComponentResourceManager(typeof(TFormNewPage));
+			ComponentResourceManager resources = new ComponentResourceManager(typeof(TFormNewPage));
 			this.picNewTrans = new PictureBox();
 			this.picNewWhite = new PictureBox();
 			this.picNewBlack = new PictureBox();
@@ -143,13 +142,12 @@ namespace Canvas
 			// The current page's image, back colour, background image and opacity are saved before
 			// any of them change. All four lists use the same index.
 			this.frmMain.ImageList.Insert(this.frmMain.CurPageIndex, this.frmMain.frmPaint.GetMergedImageNoSemiTransparent());
-			Color TempBackColor = ((Form)this.frmMain.frmPaint).BackColor;
-			this.frmMain.BackColorList.Insert(this.frmMain.CurPageIndex, TempBackColor);
+			this.frmMain.BackColorList.Insert(this.frmMain.CurPageIndex, this.frmMain.frmPaint.BackColor);
 			this.frmMain.BackImageList.Insert(this.frmMain.CurPageIndex, this.frmMain.frmPaint.BackgroundImage);
 			this.frmMain.OpacityList.Insert(this.frmMain.CurPageIndex, TFormPaint.frmPaintDc.Opacity);
 			// The index moves past the saved page, so the new page sits right after it.
 			this.frmMain.CurPageIndex++;
-			((Form)this.frmMain.frmPaint).BackColor = NewBackColor;
+			this.frmMain.frmPaint.BackColor = NewBackColor;
 			// A transparent page is requested by passing exactly this grey. Any caller passing the
 			// same colour also gets the transparent background.
 			if (Color.FromArgb(0xf7, 0xf7, 0xf7) == NewBackColor)
@@ -177,14 +175,14 @@ namespace Canvas
 			}
 			Module1.bv = this.frmMain.ScreenWidth;
 			Module1.bu = this.frmMain.ScreenHeight;
-			double iScaleX = ((double)Module1.bv) / 1280;
-			double iScaleY = ((double)Module1.bu) / 800;
+			double ScaleX = ((double)Module1.bv) / 1280;
+			double ScaleY = ((double)Module1.bu) / 800;
 			// All four buttons share one scaled height. At 800 px high it stays 78.
-			int iTemp = (int)(78 * iScaleY);
-			this.frmMain.ChangePicSize(this.picNewTrans, (int)(66 * iScaleX), iTemp);
-			this.frmMain.ChangePicSize(this.picNewWhite, (int)(54 * iScaleX), iTemp);
-			this.frmMain.ChangePicSize(this.picNewBlack, (int)(53 * iScaleX), iTemp);
-			this.frmMain.ChangePicSize(this.picNewOther, (int)(72 * iScaleX), iTemp);
+			int PicHeight = (int)(78 * ScaleY);
+			this.frmMain.ChangePicSize(this.picNewTrans, (int)(66 * ScaleX), PicHeight);
+			this.frmMain.ChangePicSize(this.picNewWhite, (int)(54 * ScaleX), PicHeight);
+			this.frmMain.ChangePicSize(this.picNewBlack, (int)(53 * ScaleX), PicHeight);
+			this.frmMain.ChangePicSize(this.picNewOther, (int)(72 * ScaleX), PicHeight);
 			// Each button overlaps its left neighbour by one pixel.
 			this.picNewWhite.Left = this.picNewTrans.Right - 1;
 			this.picNewBlack.Left = this.picNewWhite.Right - 1;
@@ -208,8 +206,7 @@ namespace Canvas
 			// The flag rejects other panel input while the page is created, and is cleared
 			// afterwards.
 			TFormPaint.frmPaintDc.IsBlocked = true;
-			Color iColor = Color.FromArgb(0xf7, 0xf7, 0xf7);
-			this.NewPage(iColor);
+			this.NewPage(Color.FromArgb(0xf7, 0xf7, 0xf7));
 			TFormPaint.frmPaintDc.IsBlocked = false;
 		}
 
@@ -220,8 +217,7 @@ namespace Canvas
 				return;
 			}
 			TFormPaint.frmPaintDc.IsBlocked = true;
-			Color iColor = Color.White;
-			this.NewPage(iColor);
+			this.NewPage(Color.White);
 			TFormPaint.frmPaintDc.IsBlocked = false;
 		}
 
@@ -232,8 +228,7 @@ namespace Canvas
 				return;
 			}
 			TFormPaint.frmPaintDc.IsBlocked = true;
-			Color iColor = Color.Black;
-			this.NewPage(iColor);
+			this.NewPage(Color.Black);
 			TFormPaint.frmPaintDc.IsBlocked = false;
 		}
 

@@ -76,8 +76,7 @@ namespace Canvas
 
 		private void InitializeComponent()
 		{
-			ComponentResourceManager resources;
-			resources = new ComponentResourceManager(typeof(TFormPenSize));
+			ComponentResourceManager resources = new ComponentResourceManager(typeof(TFormPenSize));
 			this.picPenSize = new PictureBox();
 			this.picPenSizePoint = new PictureBox();
 			((ISupportInitialize)this.picPenSize).BeginInit();
@@ -136,10 +135,10 @@ namespace Canvas
 			Module1.cb = this.frmMain.ScreenHeight;
 			// Sizes are designed for 1280x800. At 1920x1080 the scale is 1.5 by 1.35, so the
 			// 293x78 track becomes 439x105.
-			double iScaleX = ((double)Module1.cc) / 1280;
-			double iScaleY = ((double)Module1.cb) / 800;
-			this.frmMain.ChangePicSize(this.picPenSize, (int)(293 * iScaleX), (int)(78 * iScaleY));
-			this.frmMain.ChangePicSize(this.picPenSizePoint, (int)(26 * iScaleX), (int)(27 * iScaleY));
+			double ScaleX = ((double)Module1.cc) / 1280;
+			double ScaleY = ((double)Module1.cb) / 800;
+			this.frmMain.ChangePicSize(this.picPenSize, (int)(293 * ScaleX), (int)(78 * ScaleY));
+			this.frmMain.ChangePicSize(this.picPenSizePoint, (int)(26 * ScaleX), (int)(27 * ScaleY));
 			base.Width = this.picPenSize.Right - 1;
 			base.Height = this.picPenSize.Bottom;
 			base.Left = this.frmMain.frmTool.Right;
