@@ -117,92 +117,92 @@ namespace Canvas
             this.picDefaultColorPalette.Image = (Image) manager.GetObject("picDefaultColorPalette.Image");
             this.picDefaultColorPalette.Location = new Point(0, 0);
             this.picDefaultColorPalette.Name = "picDefaultColorPalette";
-            this.picDefaultColorPalette.Size = new Size(0x5b, 800);
+            this.picDefaultColorPalette.Size = new Size(91, 800);
             this.picDefaultColorPalette.TabIndex = 0;
             this.picDefaultColorPalette.TabStop = false;
             this.picColor1.BackColor = Color.Red;
-            this.picColor1.Location = new Point(0x19, 0x59);
+            this.picColor1.Location = new Point(25, 89);
             this.picColor1.Name = "picColor1";
-            this.picColor1.Size = new Size(0x25, 0x25);
+            this.picColor1.Size = new Size(37, 37);
             this.picColor1.TabIndex = 1;
             this.picColor1.TabStop = false;
             this.picColor1.Click += new EventHandler(this.picColor1_Click);
-            this.picColor2.BackColor = Color.FromArgb(0x80, 0x40, 0);
-            this.picColor2.Location = new Point(0x19, 0x9a);
+            this.picColor2.BackColor = Color.FromArgb(128, 64, 0);
+            this.picColor2.Location = new Point(25, 154);
             this.picColor2.Name = "picColor2";
-            this.picColor2.Size = new Size(0x25, 0x25);
+            this.picColor2.Size = new Size(37, 37);
             this.picColor2.TabIndex = 2;
             this.picColor2.TabStop = false;
             this.picColor2.Click += new EventHandler(this.picColor2_Click);
             this.picColor3.BackColor = Color.Yellow;
-            this.picColor3.Location = new Point(0x19, 220);
+            this.picColor3.Location = new Point(25, 220);
             this.picColor3.Name = "picColor3";
-            this.picColor3.Size = new Size(0x25, 0x25);
+            this.picColor3.Size = new Size(37, 37);
             this.picColor3.TabIndex = 3;
             this.picColor3.TabStop = false;
             this.picColor3.Click += new EventHandler(this.picColor3_Click);
             this.picColor4.BackColor = Color.Green;
-            this.picColor4.Location = new Point(0x19, 0x11e);
+            this.picColor4.Location = new Point(25, 286);
             this.picColor4.Name = "picColor4";
-            this.picColor4.Size = new Size(0x25, 0x25);
+            this.picColor4.Size = new Size(37, 37);
             this.picColor4.TabIndex = 4;
             this.picColor4.TabStop = false;
             this.picColor4.Click += new EventHandler(this.picColor4_Click);
-            this.picColor5.BackColor = Color.FromArgb(0, 0x80, 0xff);
-            this.picColor5.Location = new Point(0x19, 0x15f);
+            this.picColor5.BackColor = Color.FromArgb(0, 128, 255);
+            this.picColor5.Location = new Point(25, 351);
             this.picColor5.Name = "picColor5";
-            this.picColor5.Size = new Size(0x25, 0x25);
+            this.picColor5.Size = new Size(37, 37);
             this.picColor5.TabIndex = 5;
             this.picColor5.TabStop = false;
             this.picColor5.Click += new EventHandler(this.picColor5_Click);
             this.picColor6.BackColor = Color.Olive;
-            this.picColor6.Location = new Point(0x19, 0x1a1);
+            this.picColor6.Location = new Point(25, 417);
             this.picColor6.Name = "picColor6";
-            this.picColor6.Size = new Size(0x25, 0x25);
+            this.picColor6.Size = new Size(37, 37);
             this.picColor6.TabIndex = 6;
             this.picColor6.TabStop = false;
             this.picColor6.Click += new EventHandler(this.picColor6_Click);
-            this.picColor7.BackColor = Color.FromArgb(0x80, 0x80, 0xff);
-            this.picColor7.Location = new Point(0x19, 0x1e3);
+            this.picColor7.BackColor = Color.FromArgb(128, 128, 255);
+            this.picColor7.Location = new Point(25, 483);
             this.picColor7.Name = "picColor7";
-            this.picColor7.Size = new Size(0x25, 0x25);
+            this.picColor7.Size = new Size(37, 37);
             this.picColor7.TabIndex = 7;
             this.picColor7.TabStop = false;
             this.picColor7.Click += new EventHandler(this.picColor7_Click);
             this.picColor8.BackColor = Color.White;
-            this.picColor8.Location = new Point(0x19, 0x225);
+            this.picColor8.Location = new Point(25, 549);
             this.picColor8.Name = "picColor8";
-            this.picColor8.Size = new Size(0x25, 0x25);
+            this.picColor8.Size = new Size(37, 37);
             this.picColor8.TabIndex = 8;
             this.picColor8.TabStop = false;
             this.picColor8.Click += new EventHandler(this.picColor8_Click);
             this.picColorCustom.ErrorImage = (Image) manager.GetObject("picColorCustom.ErrorImage");
             this.picColorCustom.Image = (Image) manager.GetObject("picColorCustom.Image");
-            this.picColorCustom.Location = new Point(0x19, 0x17);
+            this.picColorCustom.Location = new Point(25, 23);
             this.picColorCustom.Name = "picColorCustom";
-            this.picColorCustom.Size = new Size(0x25, 0x25);
+            this.picColorCustom.Size = new Size(37, 37);
             this.picColorCustom.TabIndex = 9;
             this.picColorCustom.TabStop = false;
             this.picColorCustom.Click += new EventHandler(this.picColorCustom_Click);
             this.picColorTrans.ErrorImage = (Image) manager.GetObject("picColorTrans.ErrorImage");
             this.picColorTrans.Image = (Image) manager.GetObject("picColorTrans.Image");
-            this.picColorTrans.Location = new Point(0x19, 0x266);
+            this.picColorTrans.Location = new Point(25, 614);
             this.picColorTrans.Name = "picColorTrans";
-            this.picColorTrans.Size = new Size(0x25, 0x25);
+            this.picColorTrans.Size = new Size(37, 37);
             this.picColorTrans.TabIndex = 10;
             this.picColorTrans.TabStop = false;
             this.picColorTrans.Click += new EventHandler(this.picColorTrans_Click);
             this.picClose.ErrorImage = (Image) manager.GetObject("picClose.ErrorImage");
             this.picClose.Image = (Image) manager.GetObject("picClose.Image");
-            this.picClose.Location = new Point(0x19, 0x2a9);
+            this.picClose.Location = new Point(25, 681);
             this.picClose.Name = "picClose";
-            this.picClose.Size = new Size(0x25, 0x25);
+            this.picClose.Size = new Size(37, 37);
             this.picClose.TabIndex = 11;
             this.picClose.TabStop = false;
             this.picClose.Click += new EventHandler(this.picClose_Click);
             this.AutoScaleDimensions = new SizeF(6f, 12f);
             this.AutoScaleMode = AutoScaleMode.Font;
-            this.ClientSize = new Size(0x5b, 800);
+            this.ClientSize = new Size(91, 800);
             base.Controls.Add(this.picClose);
             base.Controls.Add(this.picColorTrans);
             base.Controls.Add(this.picColorCustom);
@@ -216,7 +216,7 @@ namespace Canvas
             base.Controls.Add(this.picColor1);
             base.Controls.Add(this.picDefaultColorPalette);
             this.FormBorderStyle = FormBorderStyle.None;
-            this.Location = new Point(0x4a5, 0);
+            this.Location = new Point(1189, 0);
             this.Name = "TFormDefaultColorPalette";
             this.ShowInTaskbar = false;
             this.StartPosition = FormStartPosition.Manual;
@@ -376,7 +376,7 @@ namespace Canvas
                 // Packs the swatch colour as 0x00BBGGRR, with red in the low byte as in a GDI
                 // COLORREF. For example, Color.Red gives 0x0000FF and (0, 128, 255) gives
                 // 0xFF8000. Alpha is dropped.
-                TFormMain.s_CurColor = (uint) ((this.picColor1.BackColor.R | ((uint) this.picColor1.BackColor.G << 8)) | ((uint) this.picColor1.BackColor.B << 0x10));
+                TFormMain.s_CurColor = this.picColor1.BackColor.R | ((uint) this.picColor1.BackColor.G << 8) | ((uint) this.picColor1.BackColor.B << 16);
             }
         }
 
@@ -388,7 +388,7 @@ namespace Canvas
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
-                TFormMain.s_CurColor = (uint) ((this.picColor2.BackColor.R | ((uint) this.picColor2.BackColor.G << 8)) | ((uint) this.picColor2.BackColor.B << 0x10));
+                TFormMain.s_CurColor = this.picColor2.BackColor.R | ((uint) this.picColor2.BackColor.G << 8) | ((uint) this.picColor2.BackColor.B << 16);
             }
         }
 
@@ -400,7 +400,7 @@ namespace Canvas
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
-                TFormMain.s_CurColor = (uint) ((this.picColor3.BackColor.R | ((uint) this.picColor3.BackColor.G << 8)) | ((uint) this.picColor3.BackColor.B << 0x10));
+                TFormMain.s_CurColor = this.picColor3.BackColor.R | ((uint) this.picColor3.BackColor.G << 8) | ((uint) this.picColor3.BackColor.B << 16);
             }
         }
 
@@ -412,7 +412,7 @@ namespace Canvas
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
-                TFormMain.s_CurColor = (uint) ((this.picColor4.BackColor.R | ((uint) this.picColor4.BackColor.G << 8)) | ((uint) this.picColor4.BackColor.B << 0x10));
+                TFormMain.s_CurColor = this.picColor4.BackColor.R | ((uint) this.picColor4.BackColor.G << 8) | ((uint) this.picColor4.BackColor.B << 16);
             }
         }
 
@@ -424,7 +424,7 @@ namespace Canvas
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
-                TFormMain.s_CurColor = (uint) ((this.picColor5.BackColor.R | ((uint) this.picColor5.BackColor.G << 8)) | ((uint) this.picColor5.BackColor.B << 0x10));
+                TFormMain.s_CurColor = this.picColor5.BackColor.R | ((uint) this.picColor5.BackColor.G << 8) | ((uint) this.picColor5.BackColor.B << 16);
             }
         }
 
@@ -436,7 +436,7 @@ namespace Canvas
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
-                TFormMain.s_CurColor = (uint) ((this.picColor6.BackColor.R | ((uint) this.picColor6.BackColor.G << 8)) | ((uint) this.picColor6.BackColor.B << 0x10));
+                TFormMain.s_CurColor = this.picColor6.BackColor.R | ((uint) this.picColor6.BackColor.G << 8) | ((uint) this.picColor6.BackColor.B << 16);
             }
         }
 
@@ -448,7 +448,7 @@ namespace Canvas
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
-                TFormMain.s_CurColor = (uint) ((this.picColor7.BackColor.R | ((uint) this.picColor7.BackColor.G << 8)) | ((uint) this.picColor7.BackColor.B << 0x10));
+                TFormMain.s_CurColor = this.picColor7.BackColor.R | ((uint) this.picColor7.BackColor.G << 8) | ((uint) this.picColor7.BackColor.B << 16);
             }
         }
 
@@ -460,7 +460,7 @@ namespace Canvas
                 {
                     this.frmMain.frmTool.BackToDrawMode();
                 }
-                TFormMain.s_CurColor = (uint) ((this.picColor8.BackColor.R | ((uint) this.picColor8.BackColor.G << 8)) | ((uint) this.picColor8.BackColor.B << 0x10));
+                TFormMain.s_CurColor = this.picColor8.BackColor.R | ((uint) this.picColor8.BackColor.G << 8) | ((uint) this.picColor8.BackColor.B << 16);
             }
         }
 
@@ -487,7 +487,7 @@ namespace Canvas
                 // The opacity toggle only acts while the paint form's BackColor equals (247, 247,
                 // 247). Color equality also compares the known-colour and name state, not just
                 // ARGB.
-                if (Color.FromArgb(0xf7, 0xf7, 0xf7) == ((Form) this.frmMain.frmPaint).BackColor)
+                if (Color.FromArgb(247, 247, 247) == this.frmMain.frmPaint.BackColor)
                 {
                     if (TFormTool.ERASER == TFormMain.s_PenMode)
                     {

@@ -107,9 +107,9 @@ namespace Canvas
 			this.picEraserSizePoint.BackColor = Color.Transparent;
 			this.picEraserSizePoint.ErrorImage = (Image)resources.GetObject("picEraserSizePoint.ErrorImage");
 			this.picEraserSizePoint.Image = (Image)resources.GetObject("picEraserSizePoint.Image");
-			this.picEraserSizePoint.Location = new Point(0x5b, 0x1b);
+			this.picEraserSizePoint.Location = new Point(91, 27);
 			this.picEraserSizePoint.Name = "picEraserSizePoint";
-			this.picEraserSizePoint.Size = new Size(0x1a, 0x1b);
+			this.picEraserSizePoint.Size = new Size(26, 27);
 			this.picEraserSizePoint.TabIndex = 2;
 			this.picEraserSizePoint.TabStop = false;
 			this.picEraserSizePoint.MouseMove += new MouseEventHandler(this.picEraserSizePoint_MouseMove);
@@ -117,12 +117,12 @@ namespace Canvas
 			this.picEraserSizePoint.MouseUp += new MouseEventHandler(this.picEraserSizePoint_MouseUp);
 			base.AutoScaleDimensions = new SizeF(6f, 12f);
 			base.AutoScaleMode = AutoScaleMode.Font;
-			base.ClientSize = new Size(0x17a, 0x4e);
+			base.ClientSize = new Size(378, 78);
 			base.Controls.Add(this.picEraserSizePoint);
 			base.Controls.Add(this.picEraserSize);
 			base.Controls.Add(this.picAll);
 			base.FormBorderStyle = FormBorderStyle.None;
-			base.Location = new Point(0x2e5, 0);
+			base.Location = new Point(741, 0);
 			base.Name = "TFormEraserSize";
 			base.ShowInTaskbar = false;
 			base.StartPosition = FormStartPosition.Manual;
@@ -167,7 +167,7 @@ namespace Canvas
 			// Eraser size ranges from 10 to a tenth of the screen width, which is 128 at 1280.
 			this.EraserSizeMax = (int)(Module1.br * 0.1);
 			this.picEraserSizePoint.Left = this.EraserSizeImageLeft;
-			this.picEraserSizePoint.Top = (this.picEraserSize.Height * 0x1b) / 0x4e;
+			this.picEraserSizePoint.Top = (this.picEraserSize.Height * 27) / 78;
 			// Size 10 maps to the left end and EraserSizeMax to the right end. This is the inverse
 			// of MoveEraserSizePoint.
 			this.picEraserSizePoint.Left = (int)(this.EraserSizeImageLeft + (((this.frmMain.CurEraserSize - this.EraserSizeMin) / ((double)(this.EraserSizeMax - this.EraserSizeMin))) * ((this.EraserSizeImageRight - this.picEraserSizePoint.Width) - this.EraserSizeImageLeft)));

@@ -79,15 +79,15 @@ namespace Canvas
 			this.picNewTrans.Image = (Image)resources.GetObject("picNewTrans.Image");
 			this.picNewTrans.Location = new Point(0, 0);
 			this.picNewTrans.Name = "picNewTrans";
-			this.picNewTrans.Size = new Size(66, 0x55);
+			this.picNewTrans.Size = new Size(66, 85);
 			this.picNewTrans.TabIndex = 0;
 			this.picNewTrans.TabStop = false;
 			this.picNewTrans.Click += new EventHandler(this.picNewTrans_Click);
 			this.picNewWhite.ErrorImage = (Image)resources.GetObject("picNewWhite.ErrorImage");
 			this.picNewWhite.Image = (Image)resources.GetObject("picNewWhite.Image");
-			this.picNewWhite.Location = new Point(0x42, 0);
+			this.picNewWhite.Location = new Point(66, 0);
 			this.picNewWhite.Name = "picNewWhite";
-			this.picNewWhite.Size = new Size(0x36, 0x55);
+			this.picNewWhite.Size = new Size(54, 85);
 			this.picNewWhite.TabIndex = 1;
 			this.picNewWhite.TabStop = false;
 			this.picNewWhite.Click += new EventHandler(this.picNewWhite_Click);
@@ -95,27 +95,27 @@ namespace Canvas
 			this.picNewBlack.Image = (Image)resources.GetObject("picNewBlack.Image");
 			this.picNewBlack.Location = new Point(120, 0);
 			this.picNewBlack.Name = "picNewBlack";
-			this.picNewBlack.Size = new Size(0x35, 0x55);
+			this.picNewBlack.Size = new Size(53, 85);
 			this.picNewBlack.TabIndex = 2;
 			this.picNewBlack.TabStop = false;
 			this.picNewBlack.Click += new EventHandler(this.picNewBlack_Click);
 			this.picNewOther.ErrorImage = (Image)resources.GetObject("picNewOther.ErrorImage");
 			this.picNewOther.Image = (Image)resources.GetObject("picNewOther.Image");
-			this.picNewOther.Location = new Point(0xad, 0);
+			this.picNewOther.Location = new Point(173, 0);
 			this.picNewOther.Name = "picNewOther";
-			this.picNewOther.Size = new Size(0x48, 0x55);
+			this.picNewOther.Size = new Size(72, 85);
 			this.picNewOther.TabIndex = 3;
 			this.picNewOther.TabStop = false;
 			this.picNewOther.Click += new EventHandler(this.picNewOther_Click);
 			base.AutoScaleDimensions = new SizeF(6f, 13f);
 			base.AutoScaleMode = AutoScaleMode.Font;
-			base.ClientSize = new Size(0xf5, 0x55);
+			base.ClientSize = new Size(245, 85);
 			base.Controls.Add(this.picNewOther);
 			base.Controls.Add(this.picNewBlack);
 			base.Controls.Add(this.picNewWhite);
 			base.Controls.Add(this.picNewTrans);
 			base.FormBorderStyle = FormBorderStyle.None;
-			base.Location = new Point(0x1e5, 0);
+			base.Location = new Point(485, 0);
 			base.Name = "TFormNewPage";
 			base.ShowInTaskbar = false;
 			base.StartPosition = FormStartPosition.Manual;
@@ -150,7 +150,7 @@ namespace Canvas
 			this.frmMain.frmPaint.BackColor = NewBackColor;
 			// A transparent page is requested by passing exactly this grey. Any caller passing the
 			// same colour also gets the transparent background.
-			if (Color.FromArgb(0xf7, 0xf7, 0xf7) == NewBackColor)
+			if (Color.FromArgb(247, 247, 247) == NewBackColor)
 			{
 				this.frmMain.frmPaint.BackgroundImage = this.frmMain.TransBackGround;
 				// This clone gives the page its own copy of the shared transparent image.
@@ -206,7 +206,7 @@ namespace Canvas
 			// The flag rejects other panel input while the page is created, and is cleared
 			// afterwards.
 			TFormPaint.frmPaintDc.IsBlocked = true;
-			this.NewPage(Color.FromArgb(0xf7, 0xf7, 0xf7));
+			this.NewPage(Color.FromArgb(247, 247, 247));
 			TFormPaint.frmPaintDc.IsBlocked = false;
 		}
 

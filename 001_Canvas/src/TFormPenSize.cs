@@ -151,7 +151,7 @@ namespace Canvas
 			this.PenSizeMax = (int)(Module1.cc * 0.1);
 			// This keeps the knob at its designed 27/78 of the track height. Integer division
 			// truncates.
-			this.picPenSizePoint.Top = (this.picPenSize.Height * 27) / 0x4e;
+			this.picPenSizePoint.Top = (this.picPenSize.Height * 27) / 78;
 			// This is the inverse of the mapping in MovePenSizePoint. At 1280 wide, size 10 gives
 			// Left 14 and size 128 gives Left 243.
 			this.picPenSizePoint.Left = (int)(this.PenSizeImageLeft + (((this.frmMain.CurPencilSize - this.PenSizeMin) / ((double)(this.PenSizeMax - this.PenSizeMin))) * ((this.PenSizeImageRight - this.picPenSizePoint.Width) - this.PenSizeImageLeft)));
