@@ -4,7 +4,6 @@ using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using CanvasTool;
 
@@ -130,11 +129,7 @@ namespace Canvas
         {
             if (this.components != null)
             {
-                IDisposable disposable = this.components;
-                if (disposable != null)
-                {
-                    disposable.Dispose();
-                }
+                this.components.Dispose();
             }
         }
 
@@ -462,22 +457,14 @@ namespace Canvas
         private ArrayList GetColorPalette()
         {
             this.ColorPalette.Clear();
-            Color backColor = this.picColor1.BackColor;
-            this.ColorPalette.Add(backColor);
-            backColor = this.picColor2.BackColor;
-            this.ColorPalette.Add(backColor);
-            backColor = this.picColor3.BackColor;
-            this.ColorPalette.Add(backColor);
-            backColor = this.picColor4.BackColor;
-            this.ColorPalette.Add(backColor);
-            backColor = this.picColor5.BackColor;
-            this.ColorPalette.Add(backColor);
-            backColor = this.picColor6.BackColor;
-            this.ColorPalette.Add(backColor);
-            backColor = this.picColor7.BackColor;
-            this.ColorPalette.Add(backColor);
-            backColor = this.picColor8.BackColor;
-            this.ColorPalette.Add(backColor);
+            this.ColorPalette.Add(this.picColor1.BackColor);
+            this.ColorPalette.Add(this.picColor2.BackColor);
+            this.ColorPalette.Add(this.picColor3.BackColor);
+            this.ColorPalette.Add(this.picColor4.BackColor);
+            this.ColorPalette.Add(this.picColor5.BackColor);
+            this.ColorPalette.Add(this.picColor6.BackColor);
+            this.ColorPalette.Add(this.picColor7.BackColor);
+            this.ColorPalette.Add(this.picColor8.BackColor);
             return this.ColorPalette;
         }
 
@@ -581,14 +568,12 @@ namespace Canvas
         /// </summary>
         private void picWhite_Click(object sender, EventArgs e)
         {
-            Color backColor = this.picWhite.BackColor;
-            this.picColorCandidate.BackColor = backColor;
+            this.picColorCandidate.BackColor = this.picWhite.BackColor;
         }
 
         private void picBlack_Click(object sender, EventArgs e)
         {
-            Color backColor = this.picBlack.BackColor;
-            this.picColorCandidate.BackColor = backColor;
+            this.picColorCandidate.BackColor = this.picBlack.BackColor;
         }
 
         /// <summary>
@@ -596,50 +581,42 @@ namespace Canvas
         /// </summary>
         private void picColor1_Click(object sender, EventArgs e)
         {
-            Color backColor = this.picColorCandidate.BackColor;
-            this.picColor1.BackColor = backColor;
+            this.picColor1.BackColor = this.picColorCandidate.BackColor;
         }
 
         private void picColor2_Click(object sender, EventArgs e)
         {
-            Color backColor = this.picColorCandidate.BackColor;
-            this.picColor2.BackColor = backColor;
+            this.picColor2.BackColor = this.picColorCandidate.BackColor;
         }
 
         private void picColor3_Click(object sender, EventArgs e)
         {
-            Color backColor = this.picColorCandidate.BackColor;
-            this.picColor3.BackColor = backColor;
+            this.picColor3.BackColor = this.picColorCandidate.BackColor;
         }
 
         private void picColor4_Click(object sender, EventArgs e)
         {
-            Color backColor = this.picColorCandidate.BackColor;
-            this.picColor4.BackColor = backColor;
+            this.picColor4.BackColor = this.picColorCandidate.BackColor;
         }
 
         private void picColor5_Click(object sender, EventArgs e)
         {
-            Color backColor = this.picColorCandidate.BackColor;
-            this.picColor5.BackColor = backColor;
+            this.picColor5.BackColor = this.picColorCandidate.BackColor;
         }
 
         private void picColor6_Click(object sender, EventArgs e)
         {
-            Color backColor = this.picColorCandidate.BackColor;
-            this.picColor6.BackColor = backColor;
+            this.picColor6.BackColor = this.picColorCandidate.BackColor;
         }
 
         private void picColor7_Click(object sender, EventArgs e)
         {
-            Color backColor = this.picColorCandidate.BackColor;
-            this.picColor7.BackColor = backColor;
+            this.picColor7.BackColor = this.picColorCandidate.BackColor;
         }
 
         private void picColor8_Click(object sender, EventArgs e)
         {
-            Color backColor = this.picColorCandidate.BackColor;
-            this.picColor8.BackColor = backColor;
+            this.picColor8.BackColor = this.picColorCandidate.BackColor;
         }
 
         private void picOk_Click(object sender, EventArgs e)
@@ -650,20 +627,17 @@ namespace Canvas
             this.frmMain.frmDefaultColorPalette.SetColorPalette(this.GetColorPalette());
             if (this.ColorChooser == 1)
             {
-                Color backColor = this.picColorCandidate.BackColor;
-                this.frmMain.frmNewPage.NewPage(backColor);
+                this.frmMain.frmNewPage.NewPage(this.picColorCandidate.BackColor);
             }
             else
             {
                 if (this.ColorChooser == 0)
                 {
                     Color backColor = this.picColorCandidate.BackColor;
-                    Color color = this.picColorCandidate.BackColor;
-                    Color color2 = this.picColorCandidate.BackColor;
                     // Packs red into the low byte, green into the next and blue into the third,
                     // with the top byte zero. For example, R=0x12, G=0x34, B=0x56 gives
                     // 0x00563412.
-                    TFormMain.s_CurColor = (uint)(backColor.R | (int)color.G << 8 | (int)color2.B << 16);
+                    TFormMain.s_CurColor = (uint)(backColor.R | backColor.G << 8 | backColor.B << 16);
                 }
             }
             base.Hide();
@@ -753,7 +727,7 @@ namespace Canvas
         /// base.Dispose(true) runs in finally, so it still happens if disposing the components
         /// throws. The return skips base.Dispose(false).
         /// </summary>
-        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
