@@ -99,19 +99,18 @@ namespace Canvas
                 // With equal low and high keys only that exact colour is keyed out, so the
                 // unpainted parts of the layer vanish when merged.
                 Color colWhiteKey = System.Drawing.Color.FromArgb(247,247,247);
-                Color colWhite = System.Drawing.Color.FromArgb(247, 247, 247);
-                MergeAttr.SetColorKey(colWhiteKey, colWhite);
+                MergeAttr.SetColorKey(colWhiteKey, colWhiteKey);
 
                 // Semitransparent setting 
                 MergeTransAttr = new System.Drawing.Imaging.ImageAttributes();
                 // Identity matrix except that alpha is scaled by 0.5. For example, a stroke pixel
                 // at alpha 255 is drawn at about 127.
                 OpacityMatrix = new System.Drawing.Imaging.ColorMatrix();
-                OpacityMatrix.Matrix00 = (float)1;
-                OpacityMatrix.Matrix11 = (float)1;
-                OpacityMatrix.Matrix22 = (float)1;
-                OpacityMatrix.Matrix33 = (float)0.5;
-                OpacityMatrix.Matrix44 = (float)1;
+                OpacityMatrix.Matrix00 = 1;
+                OpacityMatrix.Matrix11 = 1;
+                OpacityMatrix.Matrix22 = 1;
+                OpacityMatrix.Matrix33 = 0.5f;
+                OpacityMatrix.Matrix44 = 1;
                 MergeTransAttr.SetColorMatrix(OpacityMatrix);
 
                 // backgrod image
@@ -183,13 +182,10 @@ namespace Canvas
         private void InitializeComponent()
         {
             this.SuspendLayout();
-            System.Drawing.SizeF autoScaleSize = new System.Drawing.SizeF(6F, 12F);
-            this.AutoScaleDimensions = autoScaleSize;
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            System.Drawing.Color formBackColor = System.Drawing.Color.Black;
-            this.BackColor = formBackColor;
-            System.Drawing.Size formClientSize = new System.Drawing.Size(284, 264);
-            this.ClientSize = formClientSize;
+            this.BackColor = System.Drawing.Color.Black;
+            this.ClientSize = new System.Drawing.Size(284, 264);
             this.DoubleBuffered = true;
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.Name = "TFormPaint";
@@ -241,12 +237,11 @@ namespace Canvas
             {
                 ReturnImage = new Bitmap(this.Width, this.Height);
                 BackImgGraphics = Graphics.FromImage(ReturnImage);
-                Color BackColor = this.BackColor;
                 if (BackColorBrush != null)
                 {
                     BackColorBrush.Dispose();
                 }
-                BackColorBrush = new SolidBrush(BackColor);
+                BackColorBrush = new SolidBrush(this.BackColor);
                 BackImgGraphics.FillRectangle(BackColorBrush, 0, 0, this.Width, this.Height);
                 BackImgGraphics.Dispose();
             }

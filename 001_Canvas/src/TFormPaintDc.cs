@@ -116,13 +116,10 @@ namespace Canvas
         private void InitializeComponent()
         {
             this.SuspendLayout();
-            System.Drawing.SizeF autoScaleSize = new System.Drawing.SizeF(6F, 12F);
-            this.AutoScaleDimensions = autoScaleSize;
+            this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 12F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            System.Drawing.Color formBackColor = System.Drawing.Color.FromArgb(247, 247, 247);
-            this.BackColor = formBackColor;
-            System.Drawing.Size formClientSize = new System.Drawing.Size(284, 264);
-            this.ClientSize = formClientSize;
+            this.BackColor = System.Drawing.Color.FromArgb(247, 247, 247);
+            this.ClientSize = new System.Drawing.Size(284, 264);
             this.ControlBox = false;
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
             this.MaximizeBox = false;
@@ -132,8 +129,7 @@ namespace Canvas
             this.ShowInTaskbar = false;
             this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Text = "TFormPaintDc";
-            System.Drawing.Color formTransparencyKey = System.Drawing.Color.FromArgb(247, 247, 247);
-            this.TransparencyKey = formTransparencyKey;
+            this.TransparencyKey = System.Drawing.Color.FromArgb(247, 247, 247);
             this.Deactivate += new System.EventHandler(this.TFormPaintDc_Deactivate);
             this.VisibleChanged += new System.EventHandler(this.TFormPaintDc_VisibleChanged);
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.TFormPaintDc_FormClosing);
@@ -199,52 +195,51 @@ namespace Canvas
         /// </summary>
         private bool IsOnControlForm(int X, int Y)
         {
-            bool VisibleFlag = true;
             bool IsOnForm = false;
             //frmMain
-            if ((VisibleFlag == TFormPaint.frmMain.Visible) && IsInRange(X, Y, TFormPaint.frmMain.Left, TFormPaint.frmMain.Right, TFormPaint.frmMain.Top, TFormPaint.frmMain.Bottom))
+            if (TFormPaint.frmMain.Visible && IsInRange(X, Y, TFormPaint.frmMain.Left, TFormPaint.frmMain.Right, TFormPaint.frmMain.Top, TFormPaint.frmMain.Bottom))
             {
                 IsOnForm = true;
             }
 
             //frmTool
-            if ((VisibleFlag == TFormPaint.frmMain.frmTool.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmTool.Left, TFormPaint.frmMain.frmTool.Right, TFormPaint.frmMain.frmTool.Top, TFormPaint.frmMain.frmTool.Bottom))
+            if (TFormPaint.frmMain.frmTool.Visible && IsInRange(X, Y, TFormPaint.frmMain.frmTool.Left, TFormPaint.frmMain.frmTool.Right, TFormPaint.frmMain.frmTool.Top, TFormPaint.frmMain.frmTool.Bottom))
             {
                 IsOnForm = true;
             }
 
             //frmPenSize
-            if ((VisibleFlag == TFormPaint.frmMain.frmPenSize.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmPenSize.Left, TFormPaint.frmMain.frmPenSize.Right, TFormPaint.frmMain.frmPenSize.Top, TFormPaint.frmMain.frmPenSize.Bottom))
+            if (TFormPaint.frmMain.frmPenSize.Visible && IsInRange(X, Y, TFormPaint.frmMain.frmPenSize.Left, TFormPaint.frmMain.frmPenSize.Right, TFormPaint.frmMain.frmPenSize.Top, TFormPaint.frmMain.frmPenSize.Bottom))
             {
                 IsOnForm = true;
             }
 
             //frmEraserSize
-            if ((VisibleFlag == TFormPaint.frmMain.frmEraserSize.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmEraserSize.Left, TFormPaint.frmMain.frmEraserSize.Right, TFormPaint.frmMain.frmEraserSize.Top, TFormPaint.frmMain.frmEraserSize.Bottom))
+            if (TFormPaint.frmMain.frmEraserSize.Visible && IsInRange(X, Y, TFormPaint.frmMain.frmEraserSize.Left, TFormPaint.frmMain.frmEraserSize.Right, TFormPaint.frmMain.frmEraserSize.Top, TFormPaint.frmMain.frmEraserSize.Bottom))
             {
                 IsOnForm = true;
             }
 
             //frmNewPage
-            if ((VisibleFlag == TFormPaint.frmMain.frmNewPage.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmNewPage.Left, TFormPaint.frmMain.frmNewPage.Right, TFormPaint.frmMain.frmNewPage.Top, TFormPaint.frmMain.frmNewPage.Bottom))
+            if (TFormPaint.frmMain.frmNewPage.Visible && IsInRange(X, Y, TFormPaint.frmMain.frmNewPage.Left, TFormPaint.frmMain.frmNewPage.Right, TFormPaint.frmMain.frmNewPage.Top, TFormPaint.frmMain.frmNewPage.Bottom))
             {
                 IsOnForm = true;
             }
 
             //frmBrowse
-            if ((VisibleFlag == TFormPaint.frmMain.frmBrowse.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmBrowse.Left, TFormPaint.frmMain.frmBrowse.Right, TFormPaint.frmMain.frmBrowse.Top, TFormPaint.frmMain.frmBrowse.Bottom))
+            if (TFormPaint.frmMain.frmBrowse.Visible && IsInRange(X, Y, TFormPaint.frmMain.frmBrowse.Left, TFormPaint.frmMain.frmBrowse.Right, TFormPaint.frmMain.frmBrowse.Top, TFormPaint.frmMain.frmBrowse.Bottom))
             {
                 IsOnForm = true;
             }
 
             //frmDefaultColorPalette
-            if ((VisibleFlag == TFormPaint.frmMain.frmDefaultColorPalette.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmDefaultColorPalette.Left, TFormPaint.frmMain.frmDefaultColorPalette.Right, TFormPaint.frmMain.frmDefaultColorPalette.Top, TFormPaint.frmMain.frmDefaultColorPalette.Bottom))
+            if (TFormPaint.frmMain.frmDefaultColorPalette.Visible && IsInRange(X, Y, TFormPaint.frmMain.frmDefaultColorPalette.Left, TFormPaint.frmMain.frmDefaultColorPalette.Right, TFormPaint.frmMain.frmDefaultColorPalette.Top, TFormPaint.frmMain.frmDefaultColorPalette.Bottom))
             {
                 IsOnForm = true;
             }
 
             //frmAdvancedColorPalette
-            if ((VisibleFlag == TFormPaint.frmMain.frmAdvancedColorPalette.Visible) && IsInRange(X, Y, TFormPaint.frmMain.frmAdvancedColorPalette.Left, TFormPaint.frmMain.frmAdvancedColorPalette.Right, TFormPaint.frmMain.frmAdvancedColorPalette.Top, TFormPaint.frmMain.frmAdvancedColorPalette.Bottom))
+            if (TFormPaint.frmMain.frmAdvancedColorPalette.Visible && IsInRange(X, Y, TFormPaint.frmMain.frmAdvancedColorPalette.Left, TFormPaint.frmMain.frmAdvancedColorPalette.Right, TFormPaint.frmMain.frmAdvancedColorPalette.Top, TFormPaint.frmMain.frmAdvancedColorPalette.Bottom))
             {
                 IsOnForm = true;
             }
@@ -283,8 +278,7 @@ namespace Canvas
             // other message goes to the base.
             if (WM_TABLET_QUERYSYSTEMGESTURESTATUS == m.Msg)
             {
-                IntPtr ret = new IntPtr(0x10201);
-                m.Result = ret;
+                m.Result = new IntPtr(0x10201);
             }
             else
             {
