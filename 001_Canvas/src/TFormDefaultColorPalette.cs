@@ -76,18 +76,13 @@ namespace Canvas
         {
             if (this.components != null)
             {
-                IDisposable disposable = this.components;
-                if (disposable != null)
-                {
-                    disposable.Dispose();
-                }
+                this.components.Dispose();
             }
         }
 
         private void InitializeComponent()
         {
-            ComponentResourceManager manager = null;
-            manager = new ComponentResourceManager(typeof(TFormDefaultColorPalette));
+            ComponentResourceManager manager = new ComponentResourceManager(typeof(TFormDefaultColorPalette));
             this.picDefaultColorPalette = new PictureBox();
             this.picColor1 = new PictureBox();
             this.picColor2 = new PictureBox();
