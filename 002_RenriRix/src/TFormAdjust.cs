@@ -16,7 +16,7 @@ namespace RenriRix
         private TFormMain frmMain;
         private System.Windows.Forms.Button btnPoint;
         private System.Windows.Forms.Label lblPlus;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label lblMinus;
         private System.ComponentModel.Container components;
 
         private int CurApp;
@@ -49,7 +49,7 @@ namespace RenriRix
 
         private void DisposeComponents()
         {
-            if ((components != null))
+            if (components != null)
             {
                 components.Dispose();
             }
@@ -58,9 +58,7 @@ namespace RenriRix
 
         private void InitializeComponent()
         {
-            System.ComponentModel.ComponentResourceManager resources;
-
-            resources = new System.ComponentModel.ComponentResourceManager(typeof(TFormAdjust));
+            System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(TFormAdjust));
             this.lblApp = new System.Windows.Forms.Label();
             this.lblGesture = new System.Windows.Forms.Label();
             this.picAdjustBar = new System.Windows.Forms.PictureBox();
@@ -68,7 +66,7 @@ namespace RenriRix
             this.txtGesture = new System.Windows.Forms.TextBox();
             this.btnPoint = new System.Windows.Forms.Button();
             this.lblPlus = new System.Windows.Forms.Label();
-            this.label1 = new System.Windows.Forms.Label();
+            this.lblMinus = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(this.picAdjustBar)).BeginInit();
             this.SuspendLayout();
             // 
@@ -142,15 +140,15 @@ namespace RenriRix
             this.lblPlus.TabIndex = 9;
             this.lblPlus.Text = "High";
             // 
-            // label1
+            // lblMinus
             // 
-            this.label1.AutoSize = true;
-            this.label1.Font = new System.Drawing.Font("Cooper Black", 18F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label1.Location = new System.Drawing.Point(6, 36);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(65, 27);
-            this.label1.TabIndex = 10;
-            this.label1.Text = "Low";
+            this.lblMinus.AutoSize = true;
+            this.lblMinus.Font = new System.Drawing.Font("Cooper Black", 18F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblMinus.Location = new System.Drawing.Point(6, 36);
+            this.lblMinus.Name = "lblMinus";
+            this.lblMinus.Size = new System.Drawing.Size(65, 27);
+            this.lblMinus.TabIndex = 10;
+            this.lblMinus.Text = "Low";
             // 
             // TFormAdjust
             // 
@@ -158,7 +156,7 @@ namespace RenriRix
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.BackColor = System.Drawing.SystemColors.Control;
             this.ClientSize = new System.Drawing.Size(474, 82);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.lblMinus);
             this.Controls.Add(this.lblPlus);
             this.Controls.Add(this.btnPoint);
             this.Controls.Add(this.txtGesture);
@@ -278,10 +276,7 @@ namespace RenriRix
                 CurSensitivity = ((btnPoint.Left - picAdjustBar.Left) * 100) / (picAdjustBar.Width - btnPoint.Width);
 
                 // The gesture type is 1-based and indexes the per-app array at CurGestureType - 1.
-                int IntTemp = CurSensitivity;
-                string StrTemp = IntTemp.ToString();
-
-                ((string[])frmMain.SensitiveList[CurApp])[CurGestureType - 1] = StrTemp;
+                ((string[])frmMain.SensitiveList[CurApp])[CurGestureType - 1] = CurSensitivity.ToString();
 
                 frmMain.CurSensitivity = CurSensitivity;
                 frmMain.IsModified = true;
