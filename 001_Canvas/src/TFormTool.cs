@@ -248,23 +248,23 @@ namespace Canvas
             CanvasTool.Module1.ScreenToolWidth = frmMain.ScreenWidth;
             CanvasTool.Module1.ScreenToolHeight = frmMain.ScreenHeight;
             int ResizedPicHeight;
-            double WidthFaction = (double)CanvasTool.Module1.ScreenToolWidth / 1280;
-            double HeightFaction = (double)CanvasTool.Module1.ScreenToolHeight / 800;
-            ResizedPicHeight = (int)(78 * HeightFaction);
+            double WidthRate = (double)CanvasTool.Module1.ScreenToolWidth / 1280;
+            double HeightRate = (double)CanvasTool.Module1.ScreenToolHeight / 800;
+            ResizedPicHeight = (int)(78 * HeightRate);
 
-            PencilImageOff = new System.Drawing.Bitmap((int)(56 * WidthFaction), ResizedPicHeight);
-            PencilImageOn = new System.Drawing.Bitmap((int)(56 * WidthFaction), ResizedPicHeight);
-            BrushImageOff = new System.Drawing.Bitmap((int)(61 * WidthFaction), ResizedPicHeight);
-            BrushImageOn = new System.Drawing.Bitmap((int)(61 * WidthFaction), ResizedPicHeight);
-            EraserImageOff = new System.Drawing.Bitmap((int)(60 * WidthFaction), ResizedPicHeight);
-            EraserImageOn = new System.Drawing.Bitmap((int)(60 * WidthFaction), ResizedPicHeight);
-            ColorPaneImageOff = new System.Drawing.Bitmap((int)(79 * WidthFaction), ResizedPicHeight);
-            ColorPaneImageOn = new System.Drawing.Bitmap((int)(79 * WidthFaction), ResizedPicHeight);
+            PencilImageOff = new System.Drawing.Bitmap((int)(56 * WidthRate), ResizedPicHeight);
+            PencilImageOn = new System.Drawing.Bitmap((int)(56 * WidthRate), ResizedPicHeight);
+            BrushImageOff = new System.Drawing.Bitmap((int)(61 * WidthRate), ResizedPicHeight);
+            BrushImageOn = new System.Drawing.Bitmap((int)(61 * WidthRate), ResizedPicHeight);
+            EraserImageOff = new System.Drawing.Bitmap((int)(60 * WidthRate), ResizedPicHeight);
+            EraserImageOn = new System.Drawing.Bitmap((int)(60 * WidthRate), ResizedPicHeight);
+            ColorPaneImageOff = new System.Drawing.Bitmap((int)(79 * WidthRate), ResizedPicHeight);
+            ColorPaneImageOn = new System.Drawing.Bitmap((int)(79 * WidthRate), ResizedPicHeight);
 
-            frmMain.ChangePicSize(picPencil, (int)(56 * WidthFaction), ResizedPicHeight, PencilImageOn, PencilImageOff);
-            frmMain.ChangePicSize(picBrush, (int)(61 * WidthFaction), ResizedPicHeight, BrushImageOn, BrushImageOff);
-            frmMain.ChangePicSize(picEraser, (int)(60 * WidthFaction), ResizedPicHeight, EraserImageOn, EraserImageOff);
-            frmMain.ChangePicSize(picColorPane, (int)(79 * WidthFaction), ResizedPicHeight, ColorPaneImageOn, ColorPaneImageOff);
+            frmMain.ChangePicSize(picPencil, (int)(56 * WidthRate), ResizedPicHeight, PencilImageOn, PencilImageOff);
+            frmMain.ChangePicSize(picBrush, (int)(61 * WidthRate), ResizedPicHeight, BrushImageOn, BrushImageOff);
+            frmMain.ChangePicSize(picEraser, (int)(60 * WidthRate), ResizedPicHeight, EraserImageOn, EraserImageOff);
+            frmMain.ChangePicSize(picColorPane, (int)(79 * WidthRate), ResizedPicHeight, ColorPaneImageOn, ColorPaneImageOff);
 
             // Each button overlaps the previous one by one pixel, and the form ends one pixel
             // before the pane's right edge.
